@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+
+using static JaldeRia.Helpers.Settings;
+
+using JaldeRia.Elements;
+
+
+namespace JaldeRia.Elements
+{
+    /// <summary>
+    /// Sets no View, so this cell shows no content.
+    /// </summary>
+    public class MessageChatCell : ViewCell
+    {
+        public MessageChatCell()
+        {
+        }
+    }
+}

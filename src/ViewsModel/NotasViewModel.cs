@@ -1,0 +1,127 @@
+using JaldeRia.API;
+using JaldeRia.Interfaces;
+using JaldeRia.Models;
+using JaldeRia.Views;
+using Acr.UserDialogs;
+using System;
+using System.Collections.Generic;
+
+namespace JaldeRia.ViewsModel
+{
+    /// <summary>
+    /// View model for a student's partial grades per term, bound to the grades page.
+    /// </summary>
+    public class NotasViewModel : WelleVelViewModel
+    {
+        private readonly INavigationService _navigationService;
+
+        private NotasParciaisModel _notas;
+
+        private List<Disciplina> _disciplinanotas;
+
+        private List<FaseModel> _trimetres;
+
+
+
+        public NotasParciaisModel Notas
+        {
+            get { return _notas; }
+            set
+            {
+                _notas = value;
+                OnPropertyChanged("Notas");
+            }
+        }
+
+        public List<Disciplina> DisciplinaNotas
+        {
+            get { return _disciplinanotas; }
+            set
+            {
+                _disciplinanotas = value;
+                OnPropertyChanged("DisciplinaNotas");
+            }
+        }
+
+        public List<FaseModel> Trimestres
+        {
+            get { return _trimetres; }
+            set
+            {
+                _trimetres = value;
+                OnPropertyChanged("Trimestres");
+            }
+        }
+
+        APINotasParciais _apiNotas = new APINotasParciais();
+
+        public NotasViewModel(INavigationService navigationService)
+        {
+            _navigationService = navigationService;
+        }
+        
+        /// <summary>
+        /// Loads the grades of term fase for the selected student, using the session token and
+        /// school of the local login.
+        /// </summary>
+        public async void BuscarNotas(int fase)
+        {
+            try
+            {
+
+               
+                UserDialogs.Instance.ShowLoading("");
+
+                Notas = await _apiNotas.BuscarNotasParciais(Login.UsuarioLocal.token,
+                                                            Login.UsuarioLocal.escola,
+                                                            Dashboard.AlunoSelecionado.etapa,
+                                                            Dashboard.AlunoSelecionado.codigo,
+                                                            Dashboard.AlunoSelecionado.curso,
+                                                            fase);
+
+                // Replaces the subject list on every call, so switching terms rebinds the page.
+                DisciplinaNotas = Notas.disciplinas;
+
+                // The term list is built only on the first load and kept after, so later calls for
+                // other terms leave the carousel as it is.
+                if (Trimestres == null)
+                {
+                    Trimestres = Notas.fases;
+
+                    // Each term's carousel image name joins a prefix, the school style and a
+                    // suffix, e.g. style "azul" and fase "2" give "carrosselazulsegundo"; a fase
+                    // other than 1 to 4 keeps its Image unset.
+                    foreach (FaseModel f in Trimestres)
+                    {
+                        if (f.fase == "1")
+                        {
+                            f.Image = "carrossel" + Login.UsuarioLocal.estiloCSSEscola + "primeiro";
+                        }
+                        if (f.fase == "2")
+                        {
+                            f.Image = "carrossel" + Login.UsuarioLocal.estiloCSSEscola + "segundo";
+                        }
+                        if (f.fase == "3")
+                        {
+                            f.Image = "carrossel" + Login.UsuarioLocal.estiloCSSEscola + "terceiro";
+                        }
+                        if (f.fase == "4")
+                        {
+                            f.Image = "carrossel" + Login.UsuarioLocal.estiloCSSEscola + "final";
+                        }
+                    }
+                }
+
+                // Reached only on success; the catch leaves a loading dialog on screen with the
+                // error text.
+                UserDialogs.Instance.HideLoading();
+
+            }
+            catch (Exception err)
+            {
+                UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
+            }
+            
+        }
+    }
+}
