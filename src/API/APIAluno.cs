@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using JaldeRia.Models;
 using Newtonsoft.Json;
 using Acr.UserDialogs;
-using JaldeRia.Servicos;
 
 namespace JaldeRia.API
 {

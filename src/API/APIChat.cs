@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using JaldeRia.Models;
 using Newtonsoft.Json;
 using JaldeRia.Models.Chat;
-using JaldeRia.Servicos;
 using Acr.UserDialogs;
 
 namespace JaldeRia.API

@@ -24,7 +24,7 @@ namespace JaldeRia.API
 
                 // The format adds a '/' after the base URL, while the other APIs put the path
                 // directly after it.
-                var uri = new Uri(string.Format("{0}/api/colegio/BuscarEscola/{1}", APIInformation.UrlAcessoJalbeTro, escola));
+                var uri = new Uri(string.Format("{0}/api/colegio/BuscarEscola/{1}", APIInformation.UrlAcessoUnaEducacao, escola));
                 using (var _client = new HttpClient())
                 {
                     // The header is taken from APIInformation. Without it the request would fail

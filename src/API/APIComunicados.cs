@@ -9,7 +9,6 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 using JaldeRia.API;
 using JaldeRia.Models;
-using JaldeRia.ViewModels;
 
 namespace JaldeRia.API
 {

@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Views;
 using Newtonsoft.Json;
 using JaldeRia.API;
 using JaldeRia.Models;
-using JaldeRia.ViewModels;
 
 namespace JaldeRia.API
 {

@@ -12,6 +12,7 @@ namespace JaldeRia.API
         public static string UrlAcessoLogotipo = "http://escola.example/logoescola/";
         public static string UrlAcessoEducacionalWeb = "http://api.escola.example/WebAPI/";
         public static string UrlAcessoUnaEducacao = "http://203.0.113.10/apicss";
+        public static string UrlCareAtividades = "http://escola.example/care/atividades?";
 
 
     }

@@ -1,4 +1,3 @@
-using JaldeRia.WS.VO;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

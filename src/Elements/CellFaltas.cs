@@ -1,8 +1,6 @@
-using JaldeRia.Views.Agenda;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
-using JaldeRia.Views.Login;
 
 namespace JaldeRia.Elements
 {

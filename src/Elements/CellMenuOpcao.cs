@@ -1,4 +1,4 @@
-using JaldeRia.Views.Login;
+using static JaldeRia.Views.Login;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -1,5 +1,3 @@
-using JaldeRia.Views.Login;
-using JaldeRia.WS.VO;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

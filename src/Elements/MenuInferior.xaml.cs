@@ -1,7 +1,6 @@
 using JaldeRia.API;
 using JaldeRia.Models;
 using JaldeRia.Views;
-using JaldeRia.Views.Financeiro;
 using static JaldeRia.Views.Login;
 using System;
 using Xamarin.Forms;

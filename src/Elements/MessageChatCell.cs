@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using static JaldeRia.Helpers.Settings;
 
 using JaldeRia.Elements;
 

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using JaldeRia.Elements;
 using JaldeRia.Interfaces;
 using JaldeRia.Models;
-using JaldeRia.ViewModel;
 using JaldeRia.ViewsModel;
 using System;
 using System.Threading.Tasks;

@@ -1,12 +1,10 @@
 using Rg.Plugins.Popup.Pages;
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.CarouselView;
 using Xamarin.Forms.Xaml;
 
 namespace JaldeRia.Views
 {
-    [XamlFilePath("Views/ComunicadosDetalhes.xaml")]
     public partial class ComunicadosDetalhes : ContentPage
     {
         /// <summary>

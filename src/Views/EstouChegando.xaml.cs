@@ -71,7 +71,7 @@ namespace JaldeRia.Views
             lblAluno.Text = Dashboard.AlunoSelecionado.nome;
             fotoAluno.Source = Dashboard.AlunoSelecionado.foto;
 
-            var isInternet = DependencyService.Get<IConnection>().ValidarInternet();
+            DependencyService.Get<IConnection>().ValidarInternet();
             // This checks the login-time connection flag, not the result just taken from
             // ValidarInternet. When it is set, styling and the child list are never loaded.
             if (LoginStatus.ErroConexao)

@@ -4,7 +4,6 @@ using JaldeRia.Data;
 using JaldeRia.Interfaces;
 using JaldeRia.Models;
 using JaldeRia.Views;
-using JaldeRia.Views.Pagamento;
 using JaldeRia.Views.Popup;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using JaldeRia.Interfaces;
 using JaldeRia.Models;
 using JaldeRia.Views.Chat;
 using JaldeRia.Views.Popup;
-using JaldeRia.Views.Weblinks;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Command;
 using JaldeRia.API;
 using JaldeRia.Interfaces;
 using JaldeRia.Models;
-using JaldeRia.Services;
 
 namespace JaldeRia.ViewsModel
 {

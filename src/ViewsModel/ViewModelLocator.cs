@@ -37,6 +37,7 @@ namespace JaldeRia.ViewsModel
             SimpleIoc.Default.Register<MensagensViewModel>();
             SimpleIoc.Default.Register<PedagogicoViewModel>();
             SimpleIoc.Default.Register<NotificacoesViewModel>();
+            SimpleIoc.Default.Register<DestaquesViewModel>();
         }
 
         public LoginViewModel Login
@@ -159,6 +160,14 @@ namespace JaldeRia.ViewsModel
             get
             {
                 return ServiceLocator.Current.GetInstance<NotificacoesViewModel>();
+            }
+        }
+
+        public DestaquesViewModel Destaques
+        {
+            get
+            {
+                return ServiceLocator.Current.GetInstance<DestaquesViewModel>();
             }
         }
     }

@@ -12,6 +12,7 @@ namespace JaldeRia.Models.Chat
         /// <summary>
         /// Nullable, so a channel can arrive without an id; check HasValue before using it.
         /// </summary>
+        [SQLite.PrimaryKey]
         public int? idCanal { get; set; }
         public string nomeCanal { get; set; }
         public string Tipo { get; set; }

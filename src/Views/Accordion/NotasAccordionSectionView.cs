@@ -1,5 +1,4 @@
 using JaldeRia.Models;
-using JaldeRia.ViewModels;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

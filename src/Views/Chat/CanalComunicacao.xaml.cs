@@ -4,7 +4,6 @@ using JaldeRia.Elements.Chat;
 using JaldeRia.Interfaces;
 using JaldeRia.Models;
 using JaldeRia.Models.Chat;
-using JaldeRia.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,14 +1,10 @@
 using Acr.UserDialogs;
 using Plugin.ExternalMaps;
-using JaldeRia.Behaviors;
 using JaldeRia.Elements;
 using JaldeRia.Interfaces;
 using JaldeRia.Models;
 using JaldeRia.Models.Chat;
-using JaldeRia.Resources;
-using JaldeRia.Resources.Language;
 using JaldeRia.ViewsModel;
-using JaldeRia.Views.PopupsViews;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
