@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace JaldeRia.Models
+{
+    public class Disciplina
+    {
+        public string descricao { get; set; }
+        public string nota { get; set; }
+        public List<Avaliacao> avaliacoes { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace JaldeRia.Models
+{
+    /// <summary>
+    /// Reply of listarDisciplinasAluno; no field of it is read.
+    /// </summary>
+    public class DisciplinasModel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace JaldeRia.Models
+{
+    public class GPSModel
+    {
+        public bool tokenValido { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace JaldeRia.Models
+{
+    public class OcorrenciasModel
+    {
+        public string codigo { get; set; }
+        public string titulo { get; set; }
+        public bool lida { get; set; }
+        public DateTime dataDateTime { get; set; }
+        public string url { get; set; }
+        public bool tokenValido { get; set; }
+    }
+}
