@@ -21,8 +21,9 @@ namespace JaldeRia.Views.Menu
             // menu without holding a reference.
             _MainPage = this;
 
+            // A master page without a title is refused, so the title goes first.
+            _menuPage.Title = "Menu";
             Master = _menuPage;
-            Master.Title = "Menu";
 
             _menuPage.ListViewAcessos.ItemSelected += OnItemSelected;
 

@@ -1,0 +1,57 @@
+using System.Linq;
+using JaldeRia.Data;
+using JaldeRia.Models;
+using JaldeRia.Views;
+using JaldeRia.Views.Introducao;
+using JaldeRia.Views.Menu;
+using Xamarin.Forms;
+using Xunit;
+
+namespace JaldeRia.Tests
+{
+    public class SignInTests : AppTest
+    {
+        [Fact]
+        public void IntroSlideTapOpensLoginWhenNobodyIsSignedIn()
+        {
+            StartApp();
+            var slide = WaitPage<IntroUm>();
+            On(() => Tap((View)slide.Content));
+            WaitPage<Login>();
+        }
+
+        [Fact]
+        public void GoodCredentialsStoreTheUserAndOpenTheDashboard()
+        {
+            var login = OpenLogin();
+            Until(() => new Database().GetColegio()?.estilo == 3, "the school stored with its style");
+            SignIn(login, "maria", "maria123");
+
+            WaitPage<Dashboard>();
+            Assert.IsType<MasterPage>(On(() => Application.Current.MainPage));
+            var stored = On(() => { new Database().GetUser(); return Login.UsuarioLocal; });
+            Assert.Equal("maria", stored.login);
+            Assert.False(string.IsNullOrEmpty(stored.token));
+        }
+
+        [Theory]
+        [InlineData("", "maria123", "Informe o usuário.")]
+        [InlineData("maria", "", "Informe a senha.")]
+        [InlineData("maria", "errada", "Erro ao autenticar o usuário. Verifique o seu login!")]
+        public void BadInputIsRefusedWithTheCommandsMessage(string user, string password, string message)
+        {
+            var login = OpenLogin();
+            SignIn(login, user, password);
+            Until(() => Alert == message, message);
+            Assert.Same(login, Current);
+        }
+
+        [Fact]
+        public void StoredUserOpensTheDashboardOnTheNextStart()
+        {
+            SignedIn();
+            StartApp(keepStoredUser: true);
+            WaitPage<Dashboard>();
+        }
+    }
+}
