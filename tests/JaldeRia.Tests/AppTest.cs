@@ -43,6 +43,8 @@ namespace JaldeRia.Tests
         /// </summary>
         protected static void StartApp(bool keepStoredUser = false)
         {
+            // Lets the previous test's screen finish loading, so its replies don't reach this app.
+            HeadlessPlatform.WaitUntil(() => !((UserDialogsImplementation)UserDialogs.Instance).IsLoading, TimeSpan.FromSeconds(5));
             On(() =>
             {
                 if (!keepStoredUser)

@@ -4,6 +4,8 @@ using JaldeRia.Models;
 using JaldeRia.Views;
 using JaldeRia.Views.Introducao;
 using JaldeRia.Views.Menu;
+using JaldeRia.Views.Popup;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -51,7 +53,45 @@ namespace JaldeRia.Tests
         {
             SignedIn();
             StartApp(keepStoredUser: true);
-            WaitPage<Dashboard>();
+            var dashboard = WaitPage<Dashboard>();
+            Until(() => Timeline(dashboard).Count > 1, "the home timeline");
+        }
+    
+        [Fact]
+        public void ConfirmingSignOutClearsTheUserAndReturnsToLogin()
+        {
+            var dialog = OpenSignOutDialog();
+            On(() => Click(dialog.FindByName<Button>("btnConfirmaClose")));
+
+            WaitPage<Login>();
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Null(On(() => { new Database().GetUser(); return Login.UsuarioLocal; }));
+            Assert.Equal("IXTAVIK", App.Locator.Login.Colegio);
+        }
+
+        [Fact]
+        public void CancellingSignOutKeepsTheUser()
+        {
+            var dialog = OpenSignOutDialog();
+            On(() => Click(dialog.FindByName<Button>("btnCancelarClose")));
+
+            Until(() => PopupNavigation.Instance.PopupStack.Count == 0, "the dialog closed");
+            Assert.IsType<Dashboard>(Current);
+            Assert.Equal("maria", On(() => { new Database().GetUser(); return Login.UsuarioLocal.login; }));
+        }
+
+        /// <summary>The menu's "Trocar Usuario" row, tapped from the Dashboard.</summary>
+        static DialogSair OpenSignOutDialog()
+        {
+            SignedIn();
+            On(() =>
+            {
+                MasterPage.ShowMaster();
+                var menu = (MenuPage)((MasterPage)Application.Current.MainPage).Master;
+                Tap(menu.FindByName<StackLayout>("stkSair"));
+            });
+            Until(() => PopupNavigation.Instance.PopupStack.Count == 1, "the sign-out dialog");
+            return (DialogSair)PopupNavigation.Instance.PopupStack[0];
         }
     }
 }
