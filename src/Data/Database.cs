@@ -60,7 +60,7 @@ namespace JaldeRia.Data
         /// <returns></returns>
         public int SaveCanais(CanalModel item)
         {
-            return  database.Insert(item); 
+            return  database.InsertOrReplace(item); 
 
         }
 

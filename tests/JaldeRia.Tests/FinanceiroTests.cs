@@ -36,7 +36,10 @@ namespace JaldeRia.Tests
         /// <summary>Signs in from a fresh install and waits for the dashboard and its first student.</summary>
         internal static Dashboard SignedInAsMaria()
         {
-            SignIn(OpenLogin(), "maria", "maria123");
+            var login = OpenLogin();
+            // A fresh process has no student switch pending (StartApp leaves this flag as it was).
+            On(() => Dashboard.AlunoChanged = false);
+            SignIn(login, "maria", "maria123");
             var dashboard = WaitPage<Dashboard>();
             Until(() => Dashboard.AlunoSelecionado != null, "the first student selected");
             return dashboard;
