@@ -43,10 +43,11 @@ namespace JaldeRia.Tests
         }
 
         [Fact]
-        public void AnotherStudentChosenOnTheDashboardGetsTheirMenuAndCard()
+        public void AnotherStudentOnTheDashboardGetsTheirMenuAndTheirCardsQrCode()
         {
             var dashboard = SignedIn();
             OpenMenu(dashboard);
+            // The menu is closed (as by a tap beside it) with the first student's rows loaded.
             On(() => ((MasterPage)Application.Current.MainPage).IsPresented = false);
             On(() =>
             {
@@ -71,7 +72,7 @@ namespace JaldeRia.Tests
         }
 
         /// <summary>Presses the header's menu button and waits for the student's accesses.</summary>
-        protected static MenuPage OpenMenu(Dashboard dashboard)
+        internal static MenuPage OpenMenu(Dashboard dashboard)
         {
             On(() => Click(dashboard.FindByName<Button>("btnCabecalho")));
             var master = On(() => (MasterPage)Application.Current.MainPage);
@@ -81,7 +82,7 @@ namespace JaldeRia.Tests
             return menu;
         }
 
-        protected static void Choose(MenuPage menu, string code) => On(() =>
+        internal static void Choose(MenuPage menu, string code) => On(() =>
         {
             var items = ((IEnumerable<MenuPageItem>)menu.ListViewAcessos.ItemsSource).ToList();
             menu.ListViewAcessos.NotifyRowTapped(items.FindIndex(i => i.Id == code), null);
