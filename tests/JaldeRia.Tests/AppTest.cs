@@ -52,6 +52,8 @@ namespace JaldeRia.Tests
                 Login.UsuarioLocal = null;
                 Login.notificacoes = null;
                 Dashboard.AlunoSelecionado = null;
+                Dashboard.AlunoChanged = false;
+                Views.Chat.CanalComunicacao.canaisLocal = null;
                 Dashboard.VoltarClicked = false;
                 Dashboard.MenuInferiorAtivo = false;
                 App.playID = null;

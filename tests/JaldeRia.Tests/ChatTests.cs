@@ -36,7 +36,6 @@ namespace JaldeRia.Tests
             OpenChannels();
             Until(() => StoredChannels().Count == 4, "the channels stored");
             StartApp(keepStoredUser: true);
-            On(() => CanalComunicacao.canaisLocal = null);
             var canais = FinanceiroTests.OpenFromBottomMenu<CanalComunicacao>(WaitPage<Dashboard>(), "gridMensagem");
             Assert.IsType<Mensagens>(OpenChannel<Page>(canais, "Turma 5A"));
         }
@@ -100,8 +99,6 @@ namespace JaldeRia.Tests
         static CanalComunicacao OpenChannels()
         {
             var dashboard = FinanceiroTests.SignedInAsMaria();
-            // A fresh process has no channel list in memory yet.
-            On(() => CanalComunicacao.canaisLocal = null);
             return FinanceiroTests.OpenFromBottomMenu<CanalComunicacao>(dashboard, "gridMensagem");
         }
 

@@ -37,8 +37,6 @@ namespace JaldeRia.Tests
         internal static Dashboard SignedInAsMaria()
         {
             var login = OpenLogin();
-            // A fresh process has no student switch pending (StartApp leaves this flag as it was).
-            On(() => Dashboard.AlunoChanged = false);
             SignIn(login, "maria", "maria123");
             var dashboard = WaitPage<Dashboard>();
             Until(() => Dashboard.AlunoSelecionado != null, "the first student selected");
