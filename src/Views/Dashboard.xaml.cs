@@ -338,13 +338,12 @@ namespace JaldeRia.Views
                 }
         }
         /// <summary>
-        /// Rebuilds the student carousel from scratch. Both the carousel and the timeline stacks
-        /// are cleared first, so no cards from a previous student remain.
+        /// Rebuilds the student carousel from scratch. The timeline stack is cleared where the
+        /// timeline is drawn, since this can run after the timeline is already drawn.
         /// </summary>
         public void CarregarCarousel()
         {
             stkCarousel.Children.Clear();
-            stkComunicados.Children.Clear();
 
             var carousel_list_template = new DataTemplate(() => //CriaItens 
             {
@@ -513,6 +512,8 @@ namespace JaldeRia.Views
         /// </summary>
         public void CarregarCalendario(DateTime? _dataTimeline)
         {
+            // Cleared here, so no cards from a previous student or load remain.
+            stkComunicados.Children.Clear();
             // mandaPAI marks that a date label was already shown for the current date. Later cards
             // of the same date blank their label, so the date appears once per group.
             bool mandaPAI = false;
