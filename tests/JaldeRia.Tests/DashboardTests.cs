@@ -24,6 +24,7 @@ namespace JaldeRia.Tests
         {
             var dashboard = SignedIn();
 
+            Assert.Equal(Color.FromHex("#F5F7FA"), On(() => dashboard.FindByName<StackLayout>("stkPrincipal").BackgroundColor));
             Assert.Equal(new[] { "Ana Souza", "Pedro Souza" }, On(() => Carousel(dashboard).ItemsSource.Cast<Models.AlunoModel>().Select(a => a.nome).ToArray()));
             var texts = TimelineTexts(dashboard);
             Assert.Contains("Boleto a vencer em " + Today.AddDays(5).ToString("dd/MM/yyyy"), texts);
@@ -53,19 +54,23 @@ namespace JaldeRia.Tests
             var dashboard = SignedIn();
             var calendar = On(() => dashboard.FindByName<Calendar>("calendarDatas"));
             var shown = On(() => dashboard.FindByName<StackLayout>("stkCalendarioDatas"));
+            // Ana's entries lie within six days of today, so this day of the month has none.
+            var empty = new DateTime(Today.Year, Today.Month, Today.Day > 7 ? 1 : 28);
 
-            On(() => Click(dashboard.FindByName<Button>("btnCalendario")));
-            Until(() => shown.IsVisible, "the calendar");
+            OpenCalendar(dashboard);
             On(() => Assert.True(Stripes(calendar, Today) > 0));
-            if (Today.Day < 28)
-                On(() => Assert.Equal(0, Stripes(calendar, new DateTime(Today.Year, Today.Month, 28))));
+            On(() => Assert.Equal(0, Stripes(calendar, empty)));
+            int notices = HeadlessPlatform.Alerts.Count(a => a.Message == "Nenhum registro encontrado.");
+            On(() => Click(calendar.DayButtons[empty.Day - 1]));
+            Until(() => HeadlessPlatform.Alerts.Count(a => a.Message == "Nenhum registro encontrado.") > notices && !shown.IsVisible, "the empty day's notice");
+            Assert.Empty(TimelineTexts(dashboard));
 
+            OpenCalendar(dashboard);
             On(() => Click(calendar.DayButtons[Today.Day - 1]));
             Until(() => TimelineTexts(dashboard).Contains("Reunião de pais e mestres") && !shown.IsVisible, "today's timeline");
             Assert.DoesNotContain("Esqueceu o material de Artes", TimelineTexts(dashboard));
 
-            On(() => Click(dashboard.FindByName<Button>("btnCalendario")));
-            Until(() => shown.IsVisible, "the calendar again");
+            OpenCalendar(dashboard);
             On(() => Click(dashboard.FindByName<Button>("btnCalendario")));
             Until(() => !shown.IsVisible && TimelineTexts(dashboard).Contains("Esqueceu o material de Artes"), "the latest timeline");
         }
@@ -75,11 +80,15 @@ namespace JaldeRia.Tests
         {
             var dashboard = SignedIn();
 
-            On(() => Tap(Card(dashboard, "Reunião de pais e mestres")));
-            var detalhes = WaitPage<ComunicadosDetalhes>();
-            Assert.EndsWith("/paginas/comunicado/C1", On(() => ((UrlWebViewSource)detalhes.FindByName<WebView>("comWebView").Source).Url));
-            On(() => Click(detalhes.FindByName<Button>("btnCabecalho")));
-            WaitPage<Dashboard>();
+            foreach (var (text, url) in new[] { ("Reunião de pais e mestres", "/paginas/comunicado/C1"),
+                ("Esqueceu o material de Artes", "/paginas/ocorrencia/O1"), ("Prazo: " + Today.AddDays(3).ToString("dd/MM/yyyy"), "/paginas/salavirtual/S1") })
+            {
+                On(() => Tap(Card(dashboard, text)));
+                var detalhes = WaitPage<ComunicadosDetalhes>();
+                Assert.EndsWith(url, On(() => ((UrlWebViewSource)detalhes.FindByName<WebView>("comWebView").Source).Url));
+                On(() => Click(detalhes.FindByName<Button>("btnCabecalho")));
+                WaitPage<Dashboard>();
+            }
 
             On(() => Tap(Card(dashboard, "Ciências (2)")));
             var faltas = WaitPage<Comunicados>();
@@ -117,7 +126,8 @@ namespace JaldeRia.Tests
             Press(CurrentMenu(), "btnPedagogico");
             WaitPage<Pedagogico>();
             Press(CurrentMenu(), "btnHome");
-            WaitPage<Dashboard>();
+            var home = WaitPage<Dashboard>();
+            Until(() => TimelineTexts(home).Contains("Reunião de pais e mestres"), "the home timeline again");
         }
 
         [Fact]
@@ -147,6 +157,12 @@ namespace JaldeRia.Tests
             for (int i = 0; i < 50 && Stored() != push.PlayerId; i++)
                 Thread.Sleep(100);
             Assert.Equal(push.PlayerId, Stored());
+        }
+
+        static void OpenCalendar(Dashboard dashboard)
+        {
+            On(() => Click(dashboard.FindByName<Button>("btnCalendario")));
+            Until(() => dashboard.FindByName<StackLayout>("stkCalendarioDatas").IsVisible, "the calendar");
         }
 
         static CarouselView Carousel(Dashboard dashboard) =>
