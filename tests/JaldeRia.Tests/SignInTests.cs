@@ -1,5 +1,7 @@
 using System.Linq;
 using JaldeRia.Data;
+using JaldeRia.Host;
+using JaldeRia.Interfaces;
 using JaldeRia.Models;
 using JaldeRia.Views;
 using JaldeRia.Views.Introducao;
@@ -46,6 +48,24 @@ namespace JaldeRia.Tests
             SignIn(login, user, password);
             Until(() => Alert == message, message);
             Assert.Same(login, Current);
+        }
+
+        [Fact]
+        public void SignInWithTheServerDownAsksToCheckTheConnection()
+        {
+            var login = OpenLogin();
+            var online = DependencyService.Get<IConnection>();
+            DependencyService.RegisterSingleton<IConnection>(new Connection(new System.Uri("http://127.0.0.1:1")));
+            try
+            {
+                SignIn(login, "maria", "maria123");
+                Until(() => Alert == "Verifique sua conexão com a Internet.", "the connection message");
+                Assert.Same(login, Current);
+            }
+            finally
+            {
+                DependencyService.RegisterSingleton(online);
+            }
         }
 
         [Fact]
