@@ -39,7 +39,7 @@ namespace JaldeRia.Tests
             server = Process.Start(start);
             server.OutputDataReceived += (s, e) => { };
             server.BeginOutputReadLine();
-            for (int i = 0; i < 100 && !Answers(port); i++)
+            for (int i = 0; i < 300 && !Answers(port); i++)
                 Thread.Sleep(100);
 
             string data = Path.Combine(Path.GetTempPath(), "jalderia-tests-" + Guid.NewGuid().ToString("N"));

@@ -28,7 +28,8 @@ namespace JaldeRia.Tests
 
         protected static void Until(Func<bool> condition, string what)
         {
-            Assert.True(HeadlessPlatform.WaitUntil(condition, Patience), "Waited in vain for: " + what);
+            Assert.True(HeadlessPlatform.WaitUntil(condition, Patience), "Waited in vain for: " + what
+                + "; alert: " + Alert + "; errors: " + string.Join(" | ", HeadlessPlatform.Errors.Skip(HeadlessPlatform.Errors.Count - 3)));
         }
 
         protected static T WaitPage<T>() where T : Page
