@@ -25,6 +25,20 @@ namespace JaldeRia.Elements.Chat
             };
             nomeLabel.SetBinding(Label.TextProperty, "nomeCanal");
 
+            Label qtdLabel = QtdLabel();
+
+            content.Children.Add(nomeLabel);
+            content.Children.Add(qtdLabel);
+            frame.Content = content;
+            layout.Children.Add(frame);
+            View = layout;
+        }
+
+        /// <summary>
+        /// The unread count, bound to "Qtd" and hidden at 0; the contact rows use it too.
+        /// </summary>
+        internal static Label QtdLabel()
+        {
             Label qtdLabel = new Label
             {
                 TextColor = Color.White,
@@ -40,12 +54,7 @@ namespace JaldeRia.Elements.Chat
             DataTrigger semMensagens = new DataTrigger(typeof(Label)) { Binding = new Binding("Qtd"), Value = 0 };
             semMensagens.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
             qtdLabel.Triggers.Add(semMensagens);
-
-            content.Children.Add(nomeLabel);
-            content.Children.Add(qtdLabel);
-            frame.Content = content;
-            layout.Children.Add(frame);
-            View = layout;
+            return qtdLabel;
         }
     }
 }

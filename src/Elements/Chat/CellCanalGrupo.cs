@@ -46,21 +46,7 @@ namespace JaldeRia.Elements.Chat
 
             StackLayout textos = new StackLayout { Spacing = 0, HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.Center, Children = { nomeLabel, disciplinasLabel } };
 
-            Label qtdLabel = new Label
-            {
-                TextColor = Color.White,
-                BackgroundColor = Color.Red,
-                FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalTextAlignment = TextAlignment.Center,
-                WidthRequest = 24,
-            };
-            qtdLabel.SetBinding(Label.TextProperty, "Qtd");
-            // The count is hidden while there is nothing unread.
-            DataTrigger semMensagens = new DataTrigger(typeof(Label)) { Binding = new Binding("Qtd"), Value = 0 };
-            semMensagens.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
-            qtdLabel.Triggers.Add(semMensagens);
+            Label qtdLabel = CellCanalComunicacao.QtdLabel();
 
             content.Children.Add(imgFoto);
             content.Children.Add(textos);
