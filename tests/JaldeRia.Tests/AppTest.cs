@@ -44,8 +44,10 @@ namespace JaldeRia.Tests
         /// </summary>
         protected static void StartApp(bool keepStoredUser = false)
         {
-            // Lets the previous test's screen finish loading, so its replies don't reach this app.
-            HeadlessPlatform.WaitUntil(() => !((UserDialogsImplementation)UserDialogs.Instance).IsLoading, TimeSpan.FromSeconds(5));
+            // Lets the previous test's screen finish loading, its theme included, so its replies
+            // don't reach this app (the theme is written to whichever application is current).
+            HeadlessPlatform.WaitUntil(() => !((UserDialogsImplementation)UserDialogs.Instance).IsLoading
+                && (Application.Current == null || Application.Current.Resources.Count > 0), TimeSpan.FromSeconds(5));
             On(() =>
             {
                 if (!keepStoredUser)
