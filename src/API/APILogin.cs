@@ -14,7 +14,7 @@ namespace JaldeRia.API
         {
             try
             {
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}/Acess/Login/json?escola={escola}&login={login}&senha={senha}"));
+                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Acess/Login/json?escola={Uri.EscapeDataString(escola)}&login={Uri.EscapeDataString(login)}&senha={Uri.EscapeDataString(senha)}"));
 
 
                 using (var _client = new HttpClient())
@@ -56,9 +56,9 @@ namespace JaldeRia.API
                 }
 
             }
-            catch 
+            catch (Exception e)
             {
-                throw new UnauthorizedAccessException("Erro ao buscar login");
+                throw new UnauthorizedAccessException("Erro ao buscar login", e);
             }
 
 

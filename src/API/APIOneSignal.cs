@@ -16,7 +16,7 @@ namespace JaldeRia.API
         {
             try
             {
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}/Aluno/gravarPlayerId?escola={escola}&codigo={codigo}&token={token}&playerID={playerId}"));
+                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/gravarPlayerId?escola={escola}&codigo={codigo}&token={token}&playerID={playerId}"));
 
 
                 using (var _client = new HttpClient())

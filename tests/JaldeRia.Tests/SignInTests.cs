@@ -51,6 +51,13 @@ namespace JaldeRia.Tests
         }
 
         [Fact]
+        public void PasswordWithAHashSignSignsIn()
+        {
+            SignIn(OpenLogin(), "lia", "lia#2024");
+            WaitPage<Dashboard>();
+        }
+
+        [Fact]
         public void SignInWithTheServerDownAsksToCheckTheConnection()
         {
             var login = OpenLogin();
