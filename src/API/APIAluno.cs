@@ -41,13 +41,11 @@ namespace JaldeRia.API
                         }
 
                         var _resultado = JsonConvert.DeserializeObject<ObservableCollection<AlunoModel>>(_response.Content.ReadAsStringAsync().Result);
-                        if (_resultado == null)
+                        if (_resultado == null || _resultado.Count == 0)
                         {
                             throw new Exception("Nenhum aluno encontrado.");
                         }
 
-                        // An empty collection throws ArgumentOutOfRangeException here. Only null
-                        // is reported as "no student found".
                         if (_resultado[0].tokenValido == false)
                         {
                             throw new Exception("Sessão expirada. Faça login novamente.");
@@ -100,7 +98,7 @@ namespace JaldeRia.API
                             throw new Exception("Nenhum aluno encontrado.");
                         }
 
-                        if (_resultado[0].tokenValido == false)
+                        if (_resultado.Count > 0 && _resultado[0].tokenValido == false)
                         {
                             throw new Exception("Sessão expirada. Faça login novamente.");
                         }
@@ -152,7 +150,7 @@ namespace JaldeRia.API
                             throw new Exception("Nenhum aluno encontrado.");
                         }
 
-                        if (_resultado[0].tokenValido == false)
+                        if (_resultado.Count > 0 && _resultado[0].tokenValido == false)
                         {
                             throw new Exception("Sessão expirada. Faça login novamente.");
                         }
@@ -175,10 +173,9 @@ namespace JaldeRia.API
                                 pe.Add(model);
                             }
 
-                            // AUL and SV share the "Aulas" entry and only the first one found is
-                            // kept. Later AUL or SV entries are dropped even if the first one
-                            // lacks permission and is filtered out below.
-                            if ((model.acesso == "AUL" || model.acesso == "SV") && !notas)
+                            // AUL and SV share the "Aulas" entry and only the first permitted one
+                            // found is kept. Later AUL or SV entries are dropped.
+                            if ((model.acesso == "AUL" || model.acesso == "SV") && model.permissao && !notas)
                             {
                                 notas = true;
                                 model.acesso = "Aulas";

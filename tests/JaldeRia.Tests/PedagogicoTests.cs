@@ -23,7 +23,7 @@ namespace JaldeRia.Tests
 
             var alunos = On(() => hub.FindByName<StackLayout>("stkCarousel").Children.OfType<CarouselView>().Single());
             Move(alunos, 1);
-            Until(() => Rows(hub).SequenceEqual(new[] { "Notas", "Boletim", Comunicados }), "Pedro's accesses, without Aulas");
+            Until(() => Rows(hub).SequenceEqual(new[] { "Notas", "Boletim", Comunicados, "Aulas" }), "Pedro's accesses, Aulas from SV");
             Assert.Equal("1002", Dashboard.AlunoSelecionado.codigo);
 
             // Back from a page the hub keeps the student chosen.
@@ -33,10 +33,26 @@ namespace JaldeRia.Tests
             On(() => Click(boletim.FindByName<Button>("btnCabecalho")));
             Assert.Same(hub, WaitPage<Pedagogico>());
             Until(() => Rows(hub).Count > 0, "the accesses again");
-            Assert.Equal(new[] { "Notas", "Boletim", Comunicados }, Rows(hub));
+            Assert.Equal(new[] { "Notas", "Boletim", Comunicados, "Aulas" }, Rows(hub));
 
             TapRow(hub, Comunicados);
             WaitPage<JaldeRia.Views.Comunicados>();
+        }
+
+        [Fact]
+        public void StudentWithNoAccessGetsAnEmptyMenuAndHubWithoutAnError()
+        {
+            SignIn(OpenLogin(), "lia", "lia#2024");
+            var dashboard = WaitPage<Dashboard>();
+            Until(() => App.Locator.Dashboard.CarouselViews != null, "the student on the home page");
+            var menu = MenuTests.OpenMenu(dashboard);
+            Assert.Empty(On(() => (IEnumerable<Views.Menu.MenuPageItem>)menu.ListViewAcessos.ItemsSource));
+            On(() => ((Views.Menu.MasterPage)Application.Current.MainPage).IsPresented = false);
+            On(() => Click(dashboard.FindByName<Elements.MenuInferior>("elmMenuInferior").FindByName<Button>("btnPedagogico")));
+            var hub = WaitPage<Pedagogico>();
+            Until(() => List(hub) != null, "the hub's empty list");
+            Assert.Empty(Rows(hub));
+            Assert.Null(Alert);
         }
 
         [Fact]

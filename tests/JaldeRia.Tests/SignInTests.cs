@@ -58,6 +58,14 @@ namespace JaldeRia.Tests
         }
 
         [Fact]
+        public void GuardianWithNoStudentIsToldNoneWasFound()
+        {
+            SignIn(OpenLogin(), "rita", "rita123");
+            WaitPage<Dashboard>();
+            Until(() => Alert == "Nenhum aluno encontrado.", "the no-student message");
+        }
+
+        [Fact]
         public void SignInWithTheServerDownAsksToCheckTheConnection()
         {
             var login = OpenLogin();
