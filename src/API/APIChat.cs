@@ -256,16 +256,15 @@ namespace JaldeRia.API
         }
 
         /// <summary>
-        /// Sends a message through a GET request. The message text is placed in the query string
-        /// without escaping, so characters such as '&amp;', '#' or '+' change what the server
-        /// receives.
+        /// Sends a message through a GET request. The message text is escaped in the query string,
+        /// so characters such as '&amp;', '#' or '+' reach the server unchanged.
         /// </summary>
         public async Task<MensagemRetornoModel> GravarMensagem(string token, string escola, string codigo, int codigoDestino, int idUsuarioOrigem, int idUsuarioDestino, string tipo, int canal, string mensagem, bool grupoDestino, string turma)
         {
             try
             {
                 // This URL has no JSON flag, unlike the listing calls.
-                var uri = new Uri(string.Format("{0}MensagensNovo/gravarMensagem?token={1}&escola={2}&Tipo={3}&idcanal={4}&codigoOrigem={5}&codigoDestino={6}&idUsuarioOrigem={7}&idUsuDestino={8}&mensagem={9}&grupo={10}&turma={11}", APIInformation.UrlAcessoEducacionalWeb, token, escola, tipo, canal, codigo, codigoDestino, idUsuarioOrigem, idUsuarioDestino, mensagem, grupoDestino, turma));
+                var uri = new Uri(string.Format("{0}MensagensNovo/gravarMensagem?token={1}&escola={2}&Tipo={3}&idcanal={4}&codigoOrigem={5}&codigoDestino={6}&idUsuarioOrigem={7}&idUsuDestino={8}&mensagem={9}&grupo={10}&turma={11}", APIInformation.UrlAcessoEducacionalWeb, token, escola, tipo, canal, codigo, codigoDestino, idUsuarioOrigem, idUsuarioDestino, Uri.EscapeDataString(mensagem), grupoDestino, turma));
                 using (var _client = new HttpClient())
                 {
                     using (var _response = await _client.GetAsync(uri))

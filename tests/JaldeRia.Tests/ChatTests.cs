@@ -88,7 +88,7 @@ namespace JaldeRia.Tests
             On(() => Click(mensagens.FindByName<Button>("btnMensagem")));
             Assert.NotNull(On(() => App.Locator.CanalMensagem.Mensagens));
 
-            string texto = "Ana levará a autorização amanhã " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string texto = "Ana levará a autorização #2 amanhã " + Guid.NewGuid().ToString("N").Substring(0, 6);
             On(() => { mensagens.FindByName<Editor>("txtMensagem").Text = texto; Click(mensagens.FindByName<Button>("btnMensagem")); });
             Until(() => Texts(Conversation(mensagens)).Contains(texto), "the message sent");
             Assert.Equal(LayoutAlignment.End, Sides(mensagens).Last());
