@@ -60,9 +60,9 @@ namespace JaldeRia.API
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
-                throw new Exception("Erro ao buscar informação do colegio");
+                throw new Exception("Erro ao buscar informação do colegio", e);
             }
         }
     }

@@ -164,10 +164,11 @@ namespace JaldeRia.Data
         public int UpdateColegio(ColegioModel item)
         {
 
-            // With no stored school, colegioModel is null and reading Escola throws.
+            // With no stored school there is nothing to delete and the new one is only inserted.
             ColegioModel colegioModel = GetColegio();
 
-            database.Delete<ColegioModel>(colegioModel.Escola);
+            if (colegioModel != null)
+                database.Delete<ColegioModel>(colegioModel.Escola);
 
             return database.Insert(item);
         }
