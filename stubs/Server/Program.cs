@@ -396,6 +396,7 @@ class Api
         var texto = q.Whole("mensagem", "grupo");
         if (a == null || c == null || !c.alunos.Contains(a.codigo)) return R("", "Canal não disponível para o aluno", false);
         if (!c.Enviar) return R("", "Canal somente leitura", false);
+        if (q["idUsuarioOrigem"] != u.idUsuario.ToString()) return R("", "Remetente inválido", false);
         if (string.IsNullOrWhiteSpace(texto)) return R("", "Mensagem vazia", false);
         var para = c.grupoDestino ? "*" : q["codigoDestino"];
         if (!c.grupoDestino && Contato(para)?.canais.Contains(c.idCanal) != true) return R("", "Destinatário inválido", false);

@@ -254,12 +254,9 @@ namespace JaldeRia.Views.Chat
                         // Agora monta a mensagem
                         if (item.de_idUsuario == 0 || item.codigoOrigem == Login.UsuarioLocal.login)
                         {
-                            // The send handler reads idUsuarioOrigem from _mensagemInfo. After a
-                            // render it holds the value from the last message shown, not the
-                            // constructor's idUsuario. Own messages are those with de_idUsuario 0
-                            // or codigoOrigem equal to the login. They align right with a 50-point
-                            // left margin, and others align left.
-                            _mensagemInfo.idUsuarioOrigem = item.de_idUsuario;
+                            // Own messages are those with de_idUsuario 0 or codigoOrigem equal to
+                            // the login. They align right with a 50-point left margin, and others
+                            // align left.
                             _stkMsg = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End, Padding = new Thickness(50, 0, 5, 5) };
 
                             Frame _frameMsg = new Frame { BackgroundColor = Color.FromHex(App.Current.Resources["boxcomunicadosStyle"].ToString()), HasShadow = false, VerticalOptions = LayoutOptions.Fill, Padding = new Thickness(5, 5, 5, 5) };
@@ -267,7 +264,6 @@ namespace JaldeRia.Views.Chat
                         }
                         else
                         {
-                            _mensagemInfo.idUsuarioOrigem = item.para_idUsuario;
                             _stkMsg = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Start, Padding = new Thickness(5, 0, 50, 5) };
 
                             Frame _frameMsg = new Frame { BackgroundColor = Color.FromHex("E6E6E6"), Opacity = 0.84, HasShadow = false, VerticalOptions = LayoutOptions.Fill, Padding = new Thickness(5, 5, 5, 5) };
