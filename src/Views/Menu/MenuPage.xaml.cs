@@ -136,8 +136,9 @@ namespace JaldeRia.Views.Menu
                         // The outer index is a display slot and the inner loop looks for the one
                         // access code that belongs to it. The menu order is therefore fixed
                         // whatever order the API returns: AUL, FLT, OCO, NOP, BOL, COM, FIN, ESC,
-                        // CAV. Slot 6 has no code.
-                        for (int index = 0; index <= judi.Count; index++)
+                        // CAV. Slot 6 has no code. Every slot up to CAV's (9) is visited, however
+                        // few accesses the API returns.
+                        for (int index = 0; index <= 9; index++)
                         {
                             foreach (var boo in judi)
                             {
@@ -224,8 +225,10 @@ namespace JaldeRia.Views.Menu
                         }
 
                         listView.ItemsSource = masterPageItems;
-                        // Safe to add again on reload because the children were cleared above.
-                        stkListMenu.Children.Add(listView);
+                        // Added once even when two reloads overlap, since both cleared the
+                        // children before awaiting.
+                        if (!stkListMenu.Children.Contains(listView))
+                            stkListMenu.Children.Add(listView);
                     }
                 }
                 catch
