@@ -113,9 +113,10 @@ namespace JaldeRia.Elements
                 {
                     var hasPermission = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Location);
 
-                    // A request is made only when the status is Denied. Whatever it returns, the
-                    // flow goes on, and without a position the button stays off.
-                    if (hasPermission == PermissionStatus.Denied)
+                    // A request is made whenever the status is not Granted, e.g. Unknown when
+                    // never asked. Whatever it returns, the flow goes on, and without a position
+                    // the button stays off.
+                    if (hasPermission != PermissionStatus.Granted)
                     {
                         var requestPermission = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Location);
 

@@ -1,11 +1,14 @@
 // Stands in for Xam.Plugin.Geolocator (the phone's GPS): CrossGeolocator.Current.
 // The position comes from the environment variables JALDERIA_GPS_LAT and JALDERIA_GPS_LON
 // (invariant culture, read on each call); geolocation is available and enabled when both are set.
+// As on a phone, no position is given until the app holds the location permission.
 using System;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Geolocator.Abstractions;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 
 namespace Plugin.Geolocator.Abstractions
 {
@@ -38,13 +41,15 @@ namespace Plugin.Geolocator
         public bool IsGeolocationAvailable => Read() != null;
         public bool IsGeolocationEnabled => Read() != null;
 
-        public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(Read());
+        public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(Permitted() ? Read() : null);
 
         public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
         {
             token?.ThrowIfCancellationRequested();
-            return Task.FromResult(Read());
+            return Task.FromResult(Permitted() ? Read() : null);
         }
+
+        static bool Permitted() => CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Location).Result == PermissionStatus.Granted;
 
         static Position Read()
         {

@@ -1,5 +1,6 @@
 // Stands in for Plugin.Permissions (the phone's permission prompts): CrossPermissions.Current.
-// No one is asked here: every permission the app checks or requests is granted.
+// As on a fresh install, location is Unknown until the app requests it; no one is asked here,
+// so a request grants it.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
@@ -8,7 +9,7 @@ namespace Plugin.Permissions.Abstractions
 {
     public enum Permission { Location }
 
-    public enum PermissionStatus { Denied, Granted }
+    public enum PermissionStatus { Denied, Granted, Unknown }
 
     public interface IPermissions
     {
@@ -26,13 +27,15 @@ namespace Plugin.Permissions
 
     public class PermissionsImplementation : IPermissions
     {
-        public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(PermissionStatus.Granted);
+        PermissionStatus location = PermissionStatus.Unknown;
+
+        public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(location);
 
         public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
             var result = new Dictionary<Permission, PermissionStatus>();
             foreach (var permission in permissions)
-                result[permission] = PermissionStatus.Granted;
+                result[permission] = location = PermissionStatus.Granted;
             return Task.FromResult(result);
         }
     }
