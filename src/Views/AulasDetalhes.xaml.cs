@@ -67,11 +67,10 @@ namespace JaldeRia.Views
             //Carrega CSS da página
             stkCabecalho.Style = (Style)Application.Current.Resources["menuStackStyle"];
             lblCabecalho.Style = (Style)Application.Current.Resources["labelTituloStyle"];
-            // Reads the "labelTituloStyle" resource as a hex colour string, while the line above
-            // casts the same key to Style; both cannot succeed on one resource value.
-            lblData.TextColor = Color.FromHex(Application.Current.Resources["labelTituloStyle"].ToString());
-            lblConteudo.TextColor = Color.FromHex(Application.Current.Resources["labelTituloStyle"].ToString());
-            lblTarefa.TextColor = Color.FromHex(Application.Current.Resources["labelTituloStyle"].ToString());
+            // The date and the texts take the title style, as the header does.
+            lblData.Style = (Style)Application.Current.Resources["labelTituloStyle"];
+            lblConteudo.Style = (Style)Application.Current.Resources["labelTituloStyle"];
+            lblTarefa.Style = (Style)Application.Current.Resources["labelTituloStyle"];
             _frameAulas.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundAppStyle"].ToString());
             lblTituloTarefa.TextColor = Color.FromHex(Application.Current.Resources["opcaoOCOStyle"].ToString());
             lblTituloConteudo.TextColor = Color.FromHex(Application.Current.Resources["opcaoOCOStyle"].ToString());

@@ -88,6 +88,9 @@ namespace JaldeRia.Tests
             var detalhes = WaitPage<AulasDetalhes>();
             Assert.Equal(new[] { "Matemática", hoje, "Tarefa de casa:", "exercícios 1 a 5 da pág. 42", "Conteúdo:", "Frações equivalentes" },
                 Texts(detalhes));
+            // The date and the texts in the theme's title colour (labeltitulo).
+            Assert.All(new[] { "lblData", "lblTarefa", "lblConteudo" },
+                name => Assert.Equal(Color.FromHex("#0D47A1"), On(() => detalhes.FindByName<Label>(name).TextColor)));
         }
 
         [Theory]
