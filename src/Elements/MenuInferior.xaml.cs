@@ -186,9 +186,10 @@ namespace JaldeRia.Elements
                 }
 
 
-                // menuImage is dereferenced here without the null check the constructor uses, so
-                // building this control before menuImage is assigned throws once resources are
-                // loaded.
+                // Without menuImage no section is highlighted, as the constructor allows.
+                if (menuImage == null)
+                    return;
+
                 if (menuImage.MenuAtivo == 0)
                 {
                     // The active icon name is built from the school's style value, e.g. style 3
