@@ -98,7 +98,7 @@ namespace JaldeRia.Elements
                             btnNota
                         }
                         },
-                        2, 0
+                        1, 0
                     },
                 },
                 

@@ -34,7 +34,7 @@ namespace JaldeRia.Views
                 BackgroundColor = Color.Transparent,
             };
 
-            if(!_aluno)
+            if(!aluno)
                 MenuInferior.menuImage = new MenuInferiorItem($"pedagogico{Login.UsuarioLocal.estiloCSSEscola}",
                                                               $"financeiro{Login.UsuarioLocal.estiloCSSEscola}",
                                                               $"home{Login.UsuarioLocal.estiloCSSEscola}",

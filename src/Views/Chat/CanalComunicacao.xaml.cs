@@ -23,6 +23,7 @@ namespace JaldeRia.Views.Chat
         /// </summary>
         public static List<CanalModel> canaisLocal;
         private ListView lstCanais;
+        bool _tapAdicionado;
 
         public CanalComunicacao()
         {
@@ -305,8 +306,11 @@ namespace JaldeRia.Views.Chat
                 stkCanalCom.Children.Add(lstCanais);
                 UserDialogs.Instance.HideLoading();
 
-
-
+                // The list lives as long as the page, so its tap handler is added on the first
+                // render only.
+                if (_tapAdicionado)
+                    return;
+                _tapAdicionado = true;
 
                 lstCanais.ItemTapped += (senderlst, args) =>
                 {
