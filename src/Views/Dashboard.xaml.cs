@@ -690,7 +690,7 @@ namespace JaldeRia.Views
                         }
 
                     }
-                    else if (itemTimeline.boletosVencidos == "0")
+                    else if (!string.IsNullOrEmpty(itemTimeline.boletosVencidos) && itemTimeline.boletosVencidos != "0")
                     {
                         // This overdue stripe uses a fixed hex colour instead of a school style
                         // resource.
@@ -731,8 +731,8 @@ namespace JaldeRia.Views
 
                         var imgCabecalho = new ImageCircle() { BorderColor = Color.FromHex("CD7068"), BorderThickness = 2 };
 
-                        // The label shows the boletosVencidos string as received, which under this
-                        // condition is "0".
+                        // The label shows the boletosVencidos string as received: the number of
+                        // overdue slips.
                         var lblComunicado = new Label
                         {
                             Text = "Boleto(s) vencido(s): " + itemTimeline.boletosVencidos,
@@ -1439,7 +1439,7 @@ namespace JaldeRia.Views
                                 temboleto = true;
                             }
                         }
-                        else if (itemTimeline.boletosVencidos == "0")
+                        else if (!string.IsNullOrEmpty(itemTimeline.boletosVencidos) && itemTimeline.boletosVencidos != "0")
                         {
                             pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex("CD7068") });
                         }

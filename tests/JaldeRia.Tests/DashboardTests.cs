@@ -34,6 +34,7 @@ namespace JaldeRia.Tests
             Assert.Contains("Esqueceu o material de Artes", texts);
             Assert.Contains("Matemática: Frações equivalentes; Português: Substantivos próprios e comuns", texts);
             Assert.DoesNotContain("Passeio ao museu", texts);
+            Assert.Contains("Boleto(s) vencido(s): 1", texts);
         }
 
         [Fact]
