@@ -512,8 +512,9 @@ namespace JaldeRia.Views
         /// </summary>
         public void CarregarCalendario(DateTime? _dataTimeline)
         {
-            // Cleared here, so no cards from a previous student or load remain.
+            // Cleared here, so no cards or stripes from a previous student or load remain.
             stkComunicados.Children.Clear();
+            _specialDate.Clear();
             // mandaPAI marks that a date label was already shown for the current date. Later cards
             // of the same date blank their label, so the date appears once per group.
             bool mandaPAI = false;
@@ -1365,8 +1366,7 @@ namespace JaldeRia.Views
                     }
 
                 }
-                // Appends one SpecialDate per timeline date. The list is not cleared in this
-                // method, so each pass adds entries on top of the earlier ones.
+                // Appends one SpecialDate per timeline date to the list cleared above.
                 _specialDate.Add(new SpecialDate(item.Data)
                 { Selectable = true,
                     BackgroundPattern = new BackgroundPattern(1)
@@ -1413,11 +1413,9 @@ namespace JaldeRia.Views
             }
             else
             {
-                // The calendar is made visible before the stripes are built. The
-                // RaiseSpecialDatesChanged call here redraws the dates that _specialDate held
-                // before this pass.
+                // The calendar is made visible, then redrawn once this pass's stripes are built.
                 stkCalendarioDatas.IsVisible = true;
-                calendarDatas.RaiseSpecialDatesChanged();
+                _specialDate.Clear();
 
                 // Same single-date rule as the timeline: only the first date with upcoming slips
                 // gets the red stripe.
@@ -1465,7 +1463,7 @@ namespace JaldeRia.Views
                         }
                     }
 
-                    // Appends to the same list the timeline uses, without clearing it first.
+                    // Fills the same list the timeline uses, cleared above.
                     _specialDate.Add(new SpecialDate(item.Data)
                     {
                         Selectable = true,
@@ -1475,6 +1473,8 @@ namespace JaldeRia.Views
                         }
                     });
                 }
+                calendarDatas.SpecialDates = _specialDate;
+                calendarDatas.RaiseSpecialDatesChanged();
 
                 // Closes the spinner opened in Calendario_Clicked.
                 UserDialogs.Instance.HideLoading();

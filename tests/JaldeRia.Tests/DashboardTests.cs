@@ -47,6 +47,15 @@ namespace JaldeRia.Tests
             Until(() => TimelineTexts(dashboard).Contains("Passeio ao museu"), "Pedro's timeline");
             Assert.Equal("Pedro Souza", Dashboard.AlunoSelecionado.nome);
             Assert.DoesNotContain("Reunião de pais e mestres", TimelineTexts(dashboard));
+
+            // The calendar marks Pedro's days only: Ana's notice of four days ago is gone.
+            var calendar = On(() => dashboard.FindByName<Calendar>("calendarDatas"));
+            var anas = Today.AddDays(-4);
+            OpenCalendar(dashboard);
+            On(() => Assert.True(Stripes(calendar, Today) > 0));
+            if (anas.Month != Today.Month)
+                On(() => Click(Descendants(calendar).OfType<Button>().First(b => b.Text == "<")));
+            On(() => Assert.Equal(0, Stripes(calendar, anas)));
         }
 
         [Fact]
