@@ -1136,9 +1136,8 @@ namespace JaldeRia.Views
                     // The list counts as empty when its first incident has no codigo.
                     if (itemTimeline.ocorrencias.Count > 0 && itemTimeline.ocorrencias[0].codigo != null)
                     {
-                        // The calendar stripe uses opcaoSLVStyle, while the card itself uses
-                        // opcaoOCOStyle.
-                        pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoSLVStyle"].ToString()) });
+                        // The calendar stripe takes the card's colour, opcaoOCOStyle.
+                        pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoOCOStyle"].ToString()) });
 
                         foreach (OcorrenciasModel itemOco in itemTimeline.ocorrencias)
                         {
@@ -1455,7 +1454,7 @@ namespace JaldeRia.Views
                         }
                         if (itemTimeline.ocorrencias.Count > 0 && itemTimeline.ocorrencias[0].codigo != null)
                         {
-                            pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoSLVStyle"].ToString()) });
+                            pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoOCOStyle"].ToString()) });
                         }
                         if (itemTimeline.aulas != null && itemTimeline.aulas != "")
                         {
