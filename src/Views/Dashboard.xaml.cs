@@ -130,26 +130,28 @@ namespace JaldeRia.Views
         }
         /// <summary>
         /// Sends the school code and phone number as OneSignal tags, and keeps the first player id
-        /// the app sees.
+        /// the app sees and sends it to the server.
         /// </summary>
         void IdAvailable(string playerID, string pushToken)
         {
             //Preencher tags do OneSignal
             if (string.IsNullOrEmpty(Login.UsuarioLocal.numeroCel) == true)
             {
-                // Without a phone number, no tags are sent and playID is not stored. The
-                // placeholder text makes the field non-empty, so a later call would send it as a
-                // tag.
+                // Without a phone number, no tags are sent. The placeholder text makes the field
+                // non-empty, so a later call would send it as a tag.
                 Login.UsuarioLocal.numeroCel = "Numero nao encontrado!";
-                return;
             }
-            
-            OneSignal.Current.SendTags(new Dictionary<string, string>() { { "CodEscola", Login.UsuarioLocal.escola }, { "NumeroCel", Login.UsuarioLocal.numeroCel } });
+            else
+            {
+                OneSignal.Current.SendTags(new Dictionary<string, string>() { { "CodEscola", Login.UsuarioLocal.escola }, { "NumeroCel", Login.UsuarioLocal.numeroCel } });
+            }
 
-            // Only the first player id is kept. Later ids from OneSignal are ignored.
+            // Only the first player id is kept. Later ids from OneSignal are ignored. It is sent
+            // here too, as the first load may have run before it came and sent none.
             if (App.playID == null)
             {
                 App.playID = playerID;
+                App.Locator.Dashboard.EnviarPlayerID(Login.UsuarioLocal.escola, Login.UsuarioLocal.login, Login.UsuarioLocal.token, App.playID);
             }
         }
 
@@ -299,7 +301,7 @@ namespace JaldeRia.Views
                     {
                         App.Locator.Dashboard.BuscarAlunos();
                         // App.playID is filled only by IdAvailable, so it can still be null here
-                        // if the OneSignal callback has not fired yet.
+                        // if the OneSignal callback has not fired yet; IdAvailable then sends it.
                         App.Locator.Dashboard.EnviarPlayerID(Login.UsuarioLocal.escola, Login.UsuarioLocal.login, Login.UsuarioLocal.token, App.playID);
                         ValidarCarousel();
                         ValidarCalendario(null);

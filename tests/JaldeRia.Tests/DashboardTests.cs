@@ -161,12 +161,26 @@ namespace JaldeRia.Tests
             Assert.Equal(push.PlayerId, App.playID);
             Assert.Equal("IXTAVIK", push.Tags["CodEscola"]);
             Assert.Equal("5511988887777", push.Tags["NumeroCel"]);
+            Assert.Equal(push.PlayerId, StoredPlayerId());
+        }
+
+        [Fact]
+        public void PushIdOfAUserWithoutAPhoneIsStored()
+        {
+            SignedIn("joao", "joao123");
+
+            Assert.Equal(((OneSignalImplementation)OneSignal.Current).PlayerId, StoredPlayerId());
+        }
+
+        /// <summary>The player id the server holds for the signed-in user, once it holds this install's.</summary>
+        static string StoredPlayerId()
+        {
             var user = Login.UsuarioLocal;
             // An empty id stores nothing and answers with the stored one.
             string Stored() => HeadlessPlatform.Run(() => new APIOneSignal().GravarPlayerID(user.escola, user.login, user.token, "")).playerID;
-            for (int i = 0; i < 50 && Stored() != push.PlayerId; i++)
+            for (int i = 0; i < 50 && Stored() != ((OneSignalImplementation)OneSignal.Current).PlayerId; i++)
                 Thread.Sleep(100);
-            Assert.Equal(push.PlayerId, Stored());
+            return Stored();
         }
 
         static void OpenCalendar(Dashboard dashboard)
