@@ -130,26 +130,28 @@ namespace JaldeRia.Views
         }
         /// <summary>
         /// Sends the school code and phone number as OneSignal tags, and keeps the first player id
-        /// the app sees.
+        /// the app sees and sends it to the server.
         /// </summary>
         void IdAvailable(string playerID, string pushToken)
         {
             //Preencher tags do OneSignal
             if (string.IsNullOrEmpty(Login.UsuarioLocal.numeroCel) == true)
             {
-                // Without a phone number, no tags are sent and playID is not stored. The
-                // placeholder text makes the field non-empty, so a later call would send it as a
-                // tag.
+                // Without a phone number, no tags are sent. The placeholder text makes the field
+                // non-empty, so a later call would send it as a tag.
                 Login.UsuarioLocal.numeroCel = "Numero nao encontrado!";
-                return;
             }
-            
-            OneSignal.Current.SendTags(new Dictionary<string, string>() { { "CodEscola", Login.UsuarioLocal.escola }, { "NumeroCel", Login.UsuarioLocal.numeroCel } });
+            else
+            {
+                OneSignal.Current.SendTags(new Dictionary<string, string>() { { "CodEscola", Login.UsuarioLocal.escola }, { "NumeroCel", Login.UsuarioLocal.numeroCel } });
+            }
 
-            // Only the first player id is kept. Later ids from OneSignal are ignored.
+            // Only the first player id is kept. Later ids from OneSignal are ignored. It is sent
+            // here too, as the first load may have run before it came and sent none.
             if (App.playID == null)
             {
                 App.playID = playerID;
+                App.Locator.Dashboard.EnviarPlayerID(Login.UsuarioLocal.escola, Login.UsuarioLocal.login, Login.UsuarioLocal.token, App.playID);
             }
         }
 
@@ -299,7 +301,7 @@ namespace JaldeRia.Views
                     {
                         App.Locator.Dashboard.BuscarAlunos();
                         // App.playID is filled only by IdAvailable, so it can still be null here
-                        // if the OneSignal callback has not fired yet.
+                        // if the OneSignal callback has not fired yet; IdAvailable then sends it.
                         App.Locator.Dashboard.EnviarPlayerID(Login.UsuarioLocal.escola, Login.UsuarioLocal.login, Login.UsuarioLocal.token, App.playID);
                         ValidarCarousel();
                         ValidarCalendario(null);
@@ -512,8 +514,9 @@ namespace JaldeRia.Views
         /// </summary>
         public void CarregarCalendario(DateTime? _dataTimeline)
         {
-            // Cleared here, so no cards from a previous student or load remain.
+            // Cleared here, so no cards or stripes from a previous student or load remain.
             stkComunicados.Children.Clear();
+            _specialDate.Clear();
             // mandaPAI marks that a date label was already shown for the current date. Later cards
             // of the same date blank their label, so the date appears once per group.
             bool mandaPAI = false;
@@ -690,7 +693,7 @@ namespace JaldeRia.Views
                         }
 
                     }
-                    else if (itemTimeline.boletosVencidos == "0")
+                    else if (!string.IsNullOrEmpty(itemTimeline.boletosVencidos) && itemTimeline.boletosVencidos != "0")
                     {
                         // This overdue stripe uses a fixed hex colour instead of a school style
                         // resource.
@@ -731,8 +734,8 @@ namespace JaldeRia.Views
 
                         var imgCabecalho = new ImageCircle() { BorderColor = Color.FromHex("CD7068"), BorderThickness = 2 };
 
-                        // The label shows the boletosVencidos string as received, which under this
-                        // condition is "0".
+                        // The label shows the boletosVencidos string as received: the number of
+                        // overdue slips.
                         var lblComunicado = new Label
                         {
                             Text = "Boleto(s) vencido(s): " + itemTimeline.boletosVencidos,
@@ -1135,9 +1138,8 @@ namespace JaldeRia.Views
                     // The list counts as empty when its first incident has no codigo.
                     if (itemTimeline.ocorrencias.Count > 0 && itemTimeline.ocorrencias[0].codigo != null)
                     {
-                        // The calendar stripe uses opcaoSLVStyle, while the card itself uses
-                        // opcaoOCOStyle.
-                        pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoSLVStyle"].ToString()) });
+                        // The calendar stripe takes the card's colour, opcaoOCOStyle.
+                        pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoOCOStyle"].ToString()) });
 
                         foreach (OcorrenciasModel itemOco in itemTimeline.ocorrencias)
                         {
@@ -1365,8 +1367,7 @@ namespace JaldeRia.Views
                     }
 
                 }
-                // Appends one SpecialDate per timeline date. The list is not cleared in this
-                // method, so each pass adds entries on top of the earlier ones.
+                // Appends one SpecialDate per timeline date to the list cleared above.
                 _specialDate.Add(new SpecialDate(item.Data)
                 { Selectable = true,
                     BackgroundPattern = new BackgroundPattern(1)
@@ -1413,11 +1414,9 @@ namespace JaldeRia.Views
             }
             else
             {
-                // The calendar is made visible before the stripes are built. The
-                // RaiseSpecialDatesChanged call here redraws the dates that _specialDate held
-                // before this pass.
+                // The calendar is made visible, then redrawn once this pass's stripes are built.
                 stkCalendarioDatas.IsVisible = true;
-                calendarDatas.RaiseSpecialDatesChanged();
+                _specialDate.Clear();
 
                 // Same single-date rule as the timeline: only the first date with upcoming slips
                 // gets the red stripe.
@@ -1439,7 +1438,7 @@ namespace JaldeRia.Views
                                 temboleto = true;
                             }
                         }
-                        else if (itemTimeline.boletosVencidos == "0")
+                        else if (!string.IsNullOrEmpty(itemTimeline.boletosVencidos) && itemTimeline.boletosVencidos != "0")
                         {
                             pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex("CD7068") });
                         }
@@ -1457,7 +1456,7 @@ namespace JaldeRia.Views
                         }
                         if (itemTimeline.ocorrencias.Count > 0 && itemTimeline.ocorrencias[0].codigo != null)
                         {
-                            pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoSLVStyle"].ToString()) });
+                            pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoOCOStyle"].ToString()) });
                         }
                         if (itemTimeline.aulas != null && itemTimeline.aulas != "")
                         {
@@ -1465,7 +1464,7 @@ namespace JaldeRia.Views
                         }
                     }
 
-                    // Appends to the same list the timeline uses, without clearing it first.
+                    // Fills the same list the timeline uses, cleared above.
                     _specialDate.Add(new SpecialDate(item.Data)
                     {
                         Selectable = true,
@@ -1475,6 +1474,8 @@ namespace JaldeRia.Views
                         }
                     });
                 }
+                calendarDatas.SpecialDates = _specialDate;
+                calendarDatas.RaiseSpecialDatesChanged();
 
                 // Closes the spinner opened in Calendario_Clicked.
                 UserDialogs.Instance.HideLoading();

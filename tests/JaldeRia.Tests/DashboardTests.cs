@@ -34,6 +34,7 @@ namespace JaldeRia.Tests
             Assert.Contains("Esqueceu o material de Artes", texts);
             Assert.Contains("Matemática: Frações equivalentes; Português: Substantivos próprios e comuns", texts);
             Assert.DoesNotContain("Passeio ao museu", texts);
+            Assert.Contains("Boleto(s) vencido(s): 1", texts);
         }
 
         [Fact]
@@ -46,6 +47,15 @@ namespace JaldeRia.Tests
             Until(() => TimelineTexts(dashboard).Contains("Passeio ao museu"), "Pedro's timeline");
             Assert.Equal("Pedro Souza", Dashboard.AlunoSelecionado.nome);
             Assert.DoesNotContain("Reunião de pais e mestres", TimelineTexts(dashboard));
+
+            // The calendar marks Pedro's days only: Ana's notice of four days ago is gone.
+            var calendar = On(() => dashboard.FindByName<Calendar>("calendarDatas"));
+            var anas = Today.AddDays(-4);
+            OpenCalendar(dashboard);
+            On(() => Assert.True(Stripes(calendar, Today) > 0));
+            if (anas.Month != Today.Month)
+                On(() => Click(Descendants(calendar).OfType<Button>().First(b => b.Text == "<")));
+            On(() => Assert.Equal(0, Stripes(calendar, anas)));
         }
 
         [Fact]
@@ -151,12 +161,26 @@ namespace JaldeRia.Tests
             Assert.Equal(push.PlayerId, App.playID);
             Assert.Equal("IXTAVIK", push.Tags["CodEscola"]);
             Assert.Equal("5511988887777", push.Tags["NumeroCel"]);
+            Assert.Equal(push.PlayerId, StoredPlayerId());
+        }
+
+        [Fact]
+        public void PushIdOfAUserWithoutAPhoneIsStored()
+        {
+            SignedIn("joao", "joao123");
+
+            Assert.Equal(((OneSignalImplementation)OneSignal.Current).PlayerId, StoredPlayerId());
+        }
+
+        /// <summary>The player id the server holds for the signed-in user, once it holds this install's.</summary>
+        static string StoredPlayerId()
+        {
             var user = Login.UsuarioLocal;
             // An empty id stores nothing and answers with the stored one.
             string Stored() => HeadlessPlatform.Run(() => new APIOneSignal().GravarPlayerID(user.escola, user.login, user.token, "")).playerID;
-            for (int i = 0; i < 50 && Stored() != push.PlayerId; i++)
+            for (int i = 0; i < 50 && Stored() != ((OneSignalImplementation)OneSignal.Current).PlayerId; i++)
                 Thread.Sleep(100);
-            Assert.Equal(push.PlayerId, Stored());
+            return Stored();
         }
 
         static void OpenCalendar(Dashboard dashboard)
