@@ -68,7 +68,12 @@ namespace JaldeRia.API
                             throw new Exception("Nenhum dado encontrado.");
                         }
 
-
+                        // No day, or a day with no content, is the same as a day with neither
+                        // lessons nor virtual-room content.
+                        if (json.Count == 0 || json[0].SVC.Count == 0)
+                        {
+                            return null;
+                        }
 
                         if (json[0].SVC[0].salaVirtual.Count > 0)
                         {

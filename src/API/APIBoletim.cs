@@ -15,7 +15,7 @@ namespace JaldeRia.API
             try
             {
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Boletim?token={Uri.EscapeDataString(token)}&escola={Uri.EscapeDataString(escola)}&etapa={Uri.EscapeDataString(etapa)}&codigo={Uri.EscapeDataString(codigo)}&curso={Uri.EscapeDataString(curso)}&fase={fase}"));
+                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Boletim?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&curso={curso}&fase={fase}"));
 
 
                 using (var _client = new HttpClient())

@@ -239,7 +239,7 @@ namespace JaldeRia.API
             {
 
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/timeline?token={Uri.EscapeDataString(token)}&escola={Uri.EscapeDataString(escola)}&etapa={Uri.EscapeDataString(etapa)}&codigo={Uri.EscapeDataString(codigo)}&turma={Uri.EscapeDataString(turma)}&qtde=0&pagina=1&data={Uri.EscapeDataString(data)}"));
+                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/timeline?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&turma={turma}&qtde=0&pagina=1&data={data}"));
 
 
                 using (var _client = new HttpClient())

@@ -14,7 +14,7 @@ namespace JaldeRia.API
         {
             try
             {
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Acess/Login/json?escola={Uri.EscapeDataString(escola)}&login={Uri.EscapeDataString(login)}&senha={Uri.EscapeDataString(senha)}"));
+                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Acess/Login/json?escola={escola}&login={Uri.EscapeDataString(login)}&senha={Uri.EscapeDataString(senha)}"));
 
 
                 using (var _client = new HttpClient())

@@ -95,7 +95,7 @@ namespace JaldeRia.Views
             if(ESC_Ativo)
             {
                 // Needs LocalizacaoColegio to be set. It is only shown after AbrirMapa has seen it
-                // as non-null, and line 98 clears it after each click.
+                // as non-null, and the end of this handler clears the location and hides the button.
                 await CrossExternalMaps.Current.NavigateTo(App.Locator.EstouChegando.LocalizacaoColegio.nomePortaria, App.Locator.EstouChegando.LocalizacaoColegio.latitude, App.Locator.EstouChegando.LocalizacaoColegio.longitude, NavigationType.Default);
             }
             else
@@ -103,8 +103,10 @@ namespace JaldeRia.Views
                 await DisplayAlert("Estou Chegando", "Para ver as rotas até a instituição de ensino ative o Estou Chegando, clicando sobre o botao do mapa!", "OK");
             }
             // Resets the location after every click, so the next child tap waits in AbrirMapa for
-            // a fresh load instead of reusing this school's gate.
+            // a fresh load instead of reusing this school's gate. The map button is hidden until
+            // then, as it needs the location.
             App.Locator.EstouChegando.LocalizacaoColegio = null;
+            stkMapa.IsVisible = false;
         }
 
         void Voltar_Clicked(object sender, EventArgs e)

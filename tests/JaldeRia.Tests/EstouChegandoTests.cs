@@ -30,6 +30,11 @@ namespace JaldeRia.Tests
             Until(() => maps.LastRequest?.Name == "Portaria Principal - Rua das Acácias, 120", "the gate in the maps app");
             Assert.Equal((-23.5614, -46.6559), (maps.LastRequest.Latitude, maps.LastRequest.Longitude));
 
+            // The map button used up the gate's location: it hides until a student's tap loads it again.
+            Until(() => On(() => !page.FindByName<StackLayout>("stkMapa").IsVisible), "the map button hidden");
+            FinanceiroTests.TapRow(Students(page), 0);
+            Until(() => On(() => page.FindByName<StackLayout>("stkMapa").IsVisible), "the map button again");
+
             On(() => Click(GpsButton(page, 0)));
             On(() => Click(page.FindByName<Button>("btnMapa")));
             Until(() => PageAlerted("Para ver as rotas até a instituição de ensino ative o Estou Chegando, clicando sobre o botao do mapa!"), "the hint");
