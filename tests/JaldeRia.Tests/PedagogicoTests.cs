@@ -42,6 +42,7 @@ namespace JaldeRia.Tests
         [Fact]
         public void StudentWithNoAccessGetsAnEmptyMenuAndHubWithoutAnError()
         {
+            // Lia's password has a '#', which signs in only when sent escaped.
             SignIn(OpenLogin(), "lia", "lia#2024");
             var dashboard = WaitPage<Dashboard>();
             Until(() => App.Locator.Dashboard.CarouselViews != null, "the student on the home page");

@@ -51,13 +51,6 @@ namespace JaldeRia.Tests
         }
 
         [Fact]
-        public void PasswordWithAHashSignSignsIn()
-        {
-            SignIn(OpenLogin(), "lia", "lia#2024");
-            WaitPage<Dashboard>();
-        }
-
-        [Fact]
         public void GuardianWithNoStudentIsToldNoneWasFound()
         {
             SignIn(OpenLogin(), "rita", "rita123");
