@@ -3,6 +3,7 @@ using JaldeRia.Models;
 using System.Linq;
 using Xamarin.Forms;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using JaldeRia.Data;
 using JaldeRia.API;
@@ -26,11 +27,9 @@ namespace JaldeRia.ViewsModel
                 return false;
             }
             // Matching uses Contains, not equality, and FirstOrDefault keeps the first hit in
-            // server order. An element such as "labeltitulo" also matches "label", so the label
-            // colour comes from whichever of the two the server lists first.
-            CSSModel labelCSS = listaCSS.Where(c => c.Elemento.Contains("label")).FirstOrDefault();
-            // This uses the first element whose name contains "labeltitulo". It can be the same
-            // entry the "label" lookup picked up.
+            // server order. "labeltitulo" also contains "label", so it is left out here.
+            CSSModel labelCSS = listaCSS.Where(c => c.Elemento.Contains("label") && !c.Elemento.Contains("labeltitulo")).FirstOrDefault();
+            // This uses the first element whose name contains "labeltitulo".
             CSSModel labelTituloCSS = listaCSS.Where(c => c.Elemento.Contains("labeltitulo")).FirstOrDefault();
             CSSModel entryCSS = listaCSS.Where(c => c.Elemento.Contains("textbox")).FirstOrDefault();
             // "btnConfirmarLogin" is matched as a substring, so any element whose name contains
@@ -61,9 +60,9 @@ namespace JaldeRia.ViewsModel
             CSSModel comunicacoOCOCSS = listaCSS.Where(c => c.Elemento.Contains("comunicacoOCO")).FirstOrDefault();
             CSSModel comunicacoFLTCSS = listaCSS.Where(c => c.Elemento.Contains("comunicacoFLT")).FirstOrDefault();
             CSSModel boxCommCSS = listaCSS.Where(c => c.Elemento.Contains("boxcomunicados")).FirstOrDefault();
-            // "buttonCOM" is also contained in "buttonCOMselected". If the selected entry comes
-            // first in the list, both button styles read the same element.
-            CSSModel btnComCSS = listaCSS.Where(c => c.Elemento.Contains("buttonCOM")).FirstOrDefault();
+            // "buttonCOM" is also contained in "buttonCOMselected", so the selected entry is left
+            // out here.
+            CSSModel btnComCSS = listaCSS.Where(c => c.Elemento.Contains("buttonCOM") && !c.Elemento.Contains("buttonCOMselected")).FirstOrDefault();
             // Each lookup above yields null when no element matches. The later Propriedades access
             // then throws, so every element named here must be present in the theme.
             CSSModel btnComselectedCSS = listaCSS.Where(c => c.Elemento.Contains("buttonCOMselected")).FirstOrDefault();
@@ -116,7 +115,7 @@ namespace JaldeRia.ViewsModel
                     new Setter
                     {
                         Property = Entry.HeightRequestProperty,
-                        Value = entryCSS.Propriedades.Where(c => c.NomePropriedade == "height").FirstOrDefault().ValorPropriedade.Replace("px","")
+                        Value = Convert.ToDouble(entryCSS.Propriedades.Where(c => c.NomePropriedade == "height").FirstOrDefault().ValorPropriedade.Replace("px",""), CultureInfo.InvariantCulture)
                     },
                 }
             };
@@ -136,7 +135,7 @@ namespace JaldeRia.ViewsModel
                      new Setter
                     {
                         Property = Button.HeightRequestProperty,
-                        Value = buttonCSS.Propriedades.Where(c => c.NomePropriedade == "height").FirstOrDefault().ValorPropriedade
+                        Value = Convert.ToDouble(buttonCSS.Propriedades.Where(c => c.NomePropriedade == "height").FirstOrDefault().ValorPropriedade.Replace("px",""), CultureInfo.InvariantCulture)
                     },
                 }
             };
@@ -156,7 +155,7 @@ namespace JaldeRia.ViewsModel
                      new Setter
                     {
                         Property = Button.HeightRequestProperty,
-                        Value = buttonLoginSenhaCSS.Propriedades.Where(c => c.NomePropriedade == "height").FirstOrDefault().ValorPropriedade
+                        Value = Convert.ToDouble(buttonLoginSenhaCSS.Propriedades.Where(c => c.NomePropriedade == "height").FirstOrDefault().ValorPropriedade.Replace("px",""), CultureInfo.InvariantCulture)
                     },
                 }
             };
@@ -177,7 +176,7 @@ namespace JaldeRia.ViewsModel
                 Setters = {
                     new Setter
                     {
-                        Property = Label.TextProperty,
+                        Property = Label.TextColorProperty,
                         Value = backgroundMenuLoginCss.Propriedades.Where(c => c.NomePropriedade == "color").FirstOrDefault().ValorPropriedade
                     }
                 }

@@ -84,6 +84,14 @@ namespace JaldeRia.Tests
         }
 
         [Fact]
+        public void LoginFieldsAndButtonTakeTheThemesHeightsInPixels()
+        {
+            var login = OpenLogin();
+            Until(() => On(() => login.FindByName<Button>("btnEntrar").HeightRequest) == 45, "the button's height");
+            Assert.Equal(40, On(() => login.FindByName<Entry>("txtUsuario").HeightRequest));
+        }
+
+        [Fact]
         public void StoredUserOpensTheDashboardOnTheNextStart()
         {
             SignedIn();
