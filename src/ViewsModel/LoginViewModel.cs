@@ -168,25 +168,32 @@ namespace JaldeRia.ViewsModel
         }
         public async void BuscarColegio()
         {
-            // Reads the school from the shared LoginViewModel instance in App.Locator, not
-            // necessarily from this instance.
-            ColegioModel colegio = await _apiColegio.BuscarInformacaoColegio(App.Locator.Login.Colegio);
-
-            Database db = new Database();
-            //Grava colegio buscar e no DB
-            if (db.GetColegio() == null)
+            try
             {
-                db.SaveColegio(colegio);
-            }
-            else
-            {
-                db.UpdateColegio(colegio);
-            }
+                // Reads the school from the shared LoginViewModel instance in App.Locator, not
+                // necessarily from this instance.
+                ColegioModel colegio = await _apiColegio.BuscarInformacaoColegio(App.Locator.Login.Colegio);
 
-            // Setting Estilo here is what releases the BuscarCSS polling loop.
-            App.Locator.Login.Estilo = colegio.estilo;
-            LayoutCSS layout = new LayoutCSS();
-            await layout.BuscarLayoutCSS();
+                Database db = new Database();
+                //Grava colegio buscar e no DB
+                if (db.GetColegio() == null)
+                {
+                    db.SaveColegio(colegio);
+                }
+                else
+                {
+                    db.UpdateColegio(colegio);
+                }
+
+                // Setting Estilo here is what releases the BuscarCSS polling loop.
+                App.Locator.Login.Estilo = colegio.estilo;
+                LayoutCSS layout = new LayoutCSS();
+                await layout.BuscarLayoutCSS();
+            }
+            catch (Exception e)
+            {
+                UserDialogs.Instance.Alert(e.Message, "Oops...", "OK");
+            }
         }
         //Init API
         APILogin _apiLogin = new APILogin();

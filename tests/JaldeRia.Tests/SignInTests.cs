@@ -1,4 +1,6 @@
 using System.Linq;
+using Headless;
+using JaldeRia.API;
 using JaldeRia.Data;
 using JaldeRia.Host;
 using JaldeRia.Interfaces;
@@ -80,6 +82,26 @@ namespace JaldeRia.Tests
             finally
             {
                 DependencyService.RegisterSingleton(online);
+            }
+        }
+
+        [Fact]
+        public void SchoolLookupFailingIsShownWithoutCrashing()
+        {
+            int errors = HeadlessPlatform.Errors.Count;
+            string una = APIInformation.UrlAcessoUnaEducacao;
+            APIInformation.UrlAcessoUnaEducacao = "http://127.0.0.1:1/apicss";
+            try
+            {
+                StartApp();
+                On(() => { var intro = (CarouselPage)Application.Current.MainPage; intro.CurrentPage = intro.Children.Last(); });
+                WaitPage<Login>();
+                Until(() => Alert != null, "the lookup's failure shown");
+                Assert.Equal(errors, HeadlessPlatform.Errors.Count);
+            }
+            finally
+            {
+                APIInformation.UrlAcessoUnaEducacao = una;
             }
         }
 
