@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using Acr.UserDialogs;
+using JaldeRia.API;
 using JaldeRia.Interfaces;
 using JaldeRia.Models.Chat;
 using JaldeRia.Views;
@@ -93,6 +96,40 @@ namespace JaldeRia.Tests
             Until(() => Texts(Conversation(mensagens)).Contains(texto), "the message sent");
             Assert.Equal(LayoutAlignment.End, Sides(mensagens).Last());
             Assert.Equal("", On(() => mensagens.FindByName<Editor>("txtMensagem").Text));
+        }
+
+        [Fact]
+        public void ANetworkFailureWhileSendingOrListingContactsKeepsTheUserSignedIn()
+        {
+            var canais = OpenChannels();
+            var mensagens = OpenChannel<Mensagens>(canais, "Turma 5A");
+            Until(() => Texts(Conversation(mensagens)).Contains("A autorização do Lucas já foi enviada."), "the class conversation");
+            Offline(() => On(() => { mensagens.FindByName<Editor>("txtMensagem").Text = "Até amanhã"; Click(mensagens.FindByName<Button>("btnMensagem")); }));
+            Assert.Same(mensagens, Current);
+
+            On(() => Click(mensagens.FindByName<Button>("btnCabecalho")));
+            Until(() => Names(Rows(canais)).Contains("Professores"), "the channels again");
+            Offline(() => OpenChannel<CanalGrupo>(canais, "Professores"));
+            Assert.IsType<CanalGrupo>(Current);
+            Assert.NotNull(Login.UsuarioLocal);
+        }
+
+        /// <summary>Runs a step with the student API unreachable until its failure has been shown and the page's retries ran.</summary>
+        static void Offline(Action step)
+        {
+            string api = APIInformation.UrlAcessoEducacionalWeb;
+            On(() => UserDialogs.Instance.Alert(null).Dispose());
+            APIInformation.UrlAcessoEducacionalWeb = "http://127.0.0.1:1/WebAPI/";
+            try
+            {
+                step();
+                Until(() => Alert != null, "the failure shown");
+                Thread.Sleep(2000);
+            }
+            finally
+            {
+                APIInformation.UrlAcessoEducacionalWeb = api;
+            }
         }
 
         /// <summary>Signs in and opens the bottom menu's Mensagem, as on a fresh start.</summary>

@@ -66,9 +66,16 @@ namespace JaldeRia.ViewsModel.Chat
                 var erro = err.Message;
 
 
-                // Any error, not only an expired session, shows the message and logs the user off.
-                UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
+                // An expired session logs off; other errors only hide the loading dialog.
+                if (err.Message.Contains("Sessão expirada"))
+                {
+                    UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
                     DialogSair.Logoff();
+                }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
+                }
             
 
             }

@@ -73,9 +73,16 @@ namespace JaldeRia.ViewsModel.Chat
             {
                 var erro = err.Message;
                 
-                // Every error here ends the session, whatever its cause.
-                UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
-                DialogSair.Logoff();
+                // An expired session logs off; other errors only hide the loading dialog.
+                if (err.Message.Contains("Sessão expirada"))
+                {
+                    UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
+                    DialogSair.Logoff();
+                }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
+                }
                 
 
             }
@@ -126,9 +133,16 @@ namespace JaldeRia.ViewsModel.Chat
 
                 var erro = err.Message;
                 
-                // As when loading, any failure while sending logs the user off.
-                UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
-                DialogSair.Logoff();
+                // As when loading, only an expired session logs the user off.
+                if (err.Message.Contains("Sessão expirada"))
+                {
+                    UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
+                    DialogSair.Logoff();
+                }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
+                }
             
 
             }
