@@ -112,14 +112,16 @@ namespace JaldeRia.ViewsModel
                     }
                 }
 
-                // Reached only on success; the catch leaves a loading dialog on screen with the
-                // error text.
+                // Reached only on success; the catch hides the loading dialog too.
                 UserDialogs.Instance.HideLoading();
 
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                UserDialogs.Instance.ShowLoading("Erro view model" + err.Message);
+                // A failed request was already shown by the API; a term with no grades comes back
+                // null. The empty list lets the page stop waiting and say no grade was found.
+                DisciplinaNotas = new List<Disciplina>();
+                UserDialogs.Instance.HideLoading();
             }
             
         }

@@ -92,6 +92,19 @@ namespace JaldeRia.Tests
         }
 
         [Fact]
+        public void PartialGradesOfATermNotGradedYetSayThereAreNone()
+        {
+            var hub = OpenPedagogico();
+            Move(On(() => hub.FindByName<StackLayout>("stkCarousel").Children.OfType<CarouselView>().Single()), 1);
+            Until(() => Rows(hub).SequenceEqual(new[] { "Notas", "Boletim", Comunicados }), "Pedro's accesses");
+            TapRow(hub, "Notas");
+            var notas = WaitPage<Notas>();
+            Until(() => Header(notas, 0) == "Matemática 5,3", "Pedro's term 1");
+            On(() => Click(notas.FindByName<StackLayout>("stkTrimestres").Children.OfType<Button>().Single(b => b.Text == "4º Bimestre")));
+            Until(() => Texts(notas).Contains("Nenhuma nota encontrada.") && !((UserDialogsImplementation)UserDialogs.Instance).IsLoading, "no grade and no loading mask");
+        }
+
+        [Fact]
         public void LessonsListTheLatestDaysAndALessonOpensItsDetails()
         {
             TapRow(OpenPedagogico(), "Aulas");
