@@ -111,8 +111,7 @@ namespace JaldeRia.ViewsModel
                 // lands in the catch and logs off.
                 Boletos = await _apiFinanceiro.BuscarInfoFinanceiro(Login.UsuarioLocal.token, Login.UsuarioLocal.escola.ToLower(), Dashboard.AlunoSelecionado.codigo);
 
-                // When no slips come back, the three status lists keep whatever values they held
-                // before.
+                // When no slips come back, the three status lists are emptied.
                 if (Boletos.Count > 0)
                 {
                     // Open slips are everything not PG or AV, so unknown or null statuses fall
@@ -123,6 +122,9 @@ namespace JaldeRia.ViewsModel
                 }
                 else
                 {
+                    BoletosEmAberto = new List<FinanceiroModel>();
+                    BoletosAVencer = new List<FinanceiroModel>();
+                    BoletosPagos = new List<FinanceiroModel>();
                     UserDialogs.Instance.Alert("Nenhum boleto encontrado", "Atenção", "OK");
                 }
             }

@@ -33,6 +33,25 @@ namespace JaldeRia.Tests
             Assert.Equal("1002", Dashboard.AlunoSelecionado.codigo);
         }
 
+        [Fact]
+        public void SwitchingToAStudentWithoutSlipsEmptiesEveryTab()
+        {
+            SignIn(OpenLogin(), "joao", "joao123");
+            var dashboard = WaitPage<Dashboard>();
+            Until(() => Dashboard.AlunoSelecionado != null && Login.UsuarioLocal.menuFinanceiro, "Lucas's accesses");
+            On(() => Tap(Descendants(dashboard).OfType<MenuInferior>().First().FindByName<View>("gridFinanceiro")));
+            var financeiro = WaitPage<Financeiro>();
+            Until(() => RowTexts(Slips(financeiro)).Any(r => r.Contains("Uniforme")), "Lucas's open slip");
+
+            MoveCarousel(financeiro, 1);
+            Until(() => Alert == "Nenhum boleto encontrado", "the no-slip notice");
+            foreach (var aba in new[] { "btnEmAberto", "btnAVencer", "btnPagos" })
+            {
+                On(() => Click(financeiro.FindByName<Button>(aba)));
+                Assert.Empty(RowTexts(Slips(financeiro)));
+            }
+        }
+
         /// <summary>Signs in from a fresh install and waits for the dashboard and its first student.</summary>
         internal static Dashboard SignedInAsMaria()
         {
