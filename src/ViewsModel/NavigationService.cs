@@ -115,8 +115,8 @@ namespace JaldeRia.ViewsModel
                     }
                     catch (Exception e)
                     {
-                        // Constructor failures are swallowed and navigation silently does nothing.
-                        string erro = e.Message;
+                        // A constructor failure reaches the caller, as the method's other failures do.
+                        throw new InvalidOperationException("Page " + pageKey + " could not be opened", e);
                     }
                 }
                 else
