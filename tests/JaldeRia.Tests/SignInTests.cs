@@ -1,4 +1,6 @@
 using System.Linq;
+using Headless;
+using JaldeRia.API;
 using JaldeRia.Data;
 using JaldeRia.Host;
 using JaldeRia.Interfaces;
@@ -74,6 +76,34 @@ namespace JaldeRia.Tests
             {
                 DependencyService.RegisterSingleton(online);
             }
+        }
+
+        [Fact]
+        public void SchoolLookupFailingIsShownWithoutCrashing()
+        {
+            int errors = HeadlessPlatform.Errors.Count;
+            string una = APIInformation.UrlAcessoUnaEducacao;
+            APIInformation.UrlAcessoUnaEducacao = "http://127.0.0.1:1/apicss";
+            try
+            {
+                StartApp();
+                On(() => { var intro = (CarouselPage)Application.Current.MainPage; intro.CurrentPage = intro.Children.Last(); });
+                WaitPage<Login>();
+                Until(() => Alert != null, "the lookup's failure shown");
+                Assert.Equal(errors, HeadlessPlatform.Errors.Count);
+            }
+            finally
+            {
+                APIInformation.UrlAcessoUnaEducacao = una;
+            }
+        }
+
+        [Fact]
+        public void LoginFieldsAndButtonTakeTheThemesHeightsInPixels()
+        {
+            var login = OpenLogin();
+            Until(() => On(() => login.FindByName<Button>("btnEntrar").HeightRequest) == 45, "the button's height");
+            Assert.Equal(40, On(() => login.FindByName<Entry>("txtUsuario").HeightRequest));
         }
 
         [Fact]
