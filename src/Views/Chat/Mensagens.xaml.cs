@@ -70,7 +70,8 @@ namespace JaldeRia.Views.Chat
                 // Null or empty text sends nothing. Whitespace-only text is still sent.
                 if (!string.IsNullOrEmpty(txtMensagem.Text))
                 {
-                    // The loading dialog is hidden only at the end of BuscarMensagens.
+                    // The loading dialog is hidden at the end of BuscarMensagens, or by the view
+                    // model when the send fails.
                     UserDialogs.Instance.ShowLoading("");
                     App.Locator.CanalMensagem.GravarMensagem(_mensagemInfo.codigoDestino, 
                         _mensagemInfo.idCanal, 
@@ -191,8 +192,8 @@ namespace JaldeRia.Views.Chat
         {
             // Polls every second until the view model's Mensagens is non-null, and only then
             // renders. The callers set Mensagens to null before fetching, so the poll waits for
-            // the fresh list. If it never gets filled, this keeps polling and the loading dialog
-            // stays up.
+            // the fresh list. If it never gets filled, this keeps polling; a failed load only
+            // hides the loading dialog.
             if (App.Locator.CanalMensagem.Mensagens == null)
             {
                 await Task.Delay(1000);
