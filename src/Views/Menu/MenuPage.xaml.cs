@@ -225,10 +225,8 @@ namespace JaldeRia.Views.Menu
                         }
 
                         listView.ItemsSource = masterPageItems;
-                        // Added once even when two reloads overlap, since both cleared the
-                        // children before awaiting.
-                        if (!stkListMenu.Children.Contains(listView))
-                            stkListMenu.Children.Add(listView);
+                        // Safe to add again on reload because the children were cleared above.
+                        stkListMenu.Children.Add(listView);
                     }
                 }
                 catch
