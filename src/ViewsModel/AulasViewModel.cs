@@ -13,7 +13,7 @@ namespace JaldeRia.ViewsModel
     /// View model for the lessons page: the days of lessons and virtual-room contents of the
     /// selected student.
     /// </summary>
-    public class AulasViewModel : WelleVelViewModel
+    public class AulasViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

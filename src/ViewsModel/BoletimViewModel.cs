@@ -11,7 +11,7 @@ namespace JaldeRia.ViewsModel
     /// Report card of one term for the selected student. The page polls Boletim, so the grid's
     /// headings and rows are set before it.
     /// </summary>
-    public class BoletimViewModel : WelleVelViewModel
+    public class BoletimViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
         APIBoletim _apiBoletim = new APIBoletim();

@@ -6,7 +6,7 @@ namespace JaldeRia.ViewsModel
     /// Registered for the student card page, which builds its QR code from the values it is
     /// opened with and reads nothing from here.
     /// </summary>
-    public class CarteiraVirtualViewModel : WelleVelViewModel
+    public class CarteiraVirtualViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

@@ -11,7 +11,7 @@ namespace JaldeRia.ViewsModel
     /// Announcements, absences and occurrences of the selected student, one list per tab. The
     /// page polls each list until it is set; the API shows its own message on failure.
     /// </summary>
-    public class ComunicadosViewModel : WelleVelViewModel
+    public class ComunicadosViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
         APIComunicados _apiComunicados = new APIComunicados();

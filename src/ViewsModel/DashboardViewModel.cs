@@ -12,7 +12,7 @@ namespace JaldeRia.ViewsModel
     /// Students, timeline and accesses of the home screen. The page polls these properties until
     /// they are set, so each fetch fills its property and failures leave it as it was.
     /// </summary>
-    public class DashboardViewModel : WelleVelViewModel
+    public class DashboardViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
         APIAluno _apiAluno = new APIAluno();

@@ -12,7 +12,7 @@ namespace JaldeRia.ViewsModel
     /// Screen model for the selected student's highlighted news; the list is fetched on demand by
     /// BuscarDestaques.
     /// </summary>
-    public class DestaquesViewModel : WelleVelViewModel
+    public class DestaquesViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
         private List<DestaquesModel> _destaques;

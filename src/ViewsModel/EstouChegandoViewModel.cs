@@ -10,7 +10,7 @@ namespace JaldeRia.ViewsModel
     /// "Estou Chegando": the students, the school gate's location and the guardian's position
     /// sent to the school. The API shows its own message on failure.
     /// </summary>
-    public class EstouChegandoViewModel : WelleVelViewModel
+    public class EstouChegandoViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
         APIGps _apiGps = new APIGps();

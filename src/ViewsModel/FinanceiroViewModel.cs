@@ -17,7 +17,7 @@ namespace JaldeRia.ViewsModel
     /// <summary>
     /// Loads the student's payment slips and splits them by status for separate lists.
     /// </summary>
-    public class FinanceiroViewModel : WelleVelViewModel
+    public class FinanceiroViewModel : BaseViewModel
     {
         APIFinanceiro _apiFinanceiro = new APIFinanceiro();
         APIAluno _apiAluno = new APIAluno();

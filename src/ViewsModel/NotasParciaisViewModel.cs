@@ -9,7 +9,7 @@ using System.Collections.Generic;
 
 namespace JaldeRia.ViewsModel
 {
-    public class NotasParciaisViewModel : WelleVelViewModel
+    public class NotasParciaisViewModel : BaseViewModel
     {
         APINotasParciais _apiNotas = new APINotasParciais();
         private readonly INavigationService _navigationService;

@@ -11,7 +11,7 @@ namespace JaldeRia.ViewsModel
     /// <summary>
     /// View model for a student's partial grades per term, bound to the grades page.
     /// </summary>
-    public class NotasViewModel : WelleVelViewModel
+    public class NotasViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

@@ -14,7 +14,7 @@ namespace JaldeRia.ViewsModel
     /// <summary>
     /// View model that loads the user's notifications and shares them through Login.notificacoes.
     /// </summary>
-    public class NotificacoesViewModel : WelleVelViewModel
+    public class NotificacoesViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

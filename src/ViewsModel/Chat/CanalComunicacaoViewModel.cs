@@ -18,7 +18,7 @@ namespace JaldeRia.ViewsModel.Chat
     /// View model for communication channels, which also keeps the local channel table in step with
     /// the server.
     /// </summary>
-    public class CanalComunicacaoViewModel : WelleVelViewModel
+    public class CanalComunicacaoViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

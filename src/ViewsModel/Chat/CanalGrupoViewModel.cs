@@ -14,7 +14,7 @@ namespace JaldeRia.ViewsModel.Chat
     /// <summary>
     /// View model for the groups of a channel.
     /// </summary>
-    public class CanalGrupoViewModel : WelleVelViewModel
+    public class CanalGrupoViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

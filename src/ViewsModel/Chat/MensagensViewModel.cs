@@ -14,7 +14,7 @@ namespace JaldeRia.ViewsModel.Chat
     /// <summary>
     /// View model to read and send chat messages for the selected student.
     /// </summary>
-    public class MensagensViewModel : WelleVelViewModel
+    public class MensagensViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

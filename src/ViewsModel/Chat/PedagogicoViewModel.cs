@@ -13,7 +13,7 @@ namespace JaldeRia.ViewsModel.Chat
     /// <summary>
     /// View model for the pedagogical access list of a student.
     /// </summary>
-    public class PedagogicoViewModel : WelleVelViewModel
+    public class PedagogicoViewModel : BaseViewModel
     {
         private readonly INavigationService _navigationService;
 

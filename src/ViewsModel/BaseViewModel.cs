@@ -10,7 +10,7 @@ namespace JaldeRia.ViewsModel
     /// Base view model with title, icon and busy state, plus a back command that pops HostPage's
     /// navigation stack.
     /// </summary>
-    public class WelleVelViewModel : ViewModelBase
+    public class BaseViewModel : ViewModelBase
     {
         string _title;
         string _icon;
