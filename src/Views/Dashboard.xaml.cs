@@ -90,7 +90,7 @@ namespace JaldeRia.Views
             /*Evento Calendario Clicked*/
             calendarDatas.DateClicked += (object sender, DateTimeEventArgs e) =>
             {
-                // Clears the cards and nulls the list before fetching, so ValidarCalendario waits
+                // Clears the cards and nulls the list before fetching, so ValidarTimeline waits
                 // for the chosen date's data.
                 stkComunicados.Children.Clear();
                 App.Locator.Dashboard.ListaComunicados = null;
@@ -110,14 +110,14 @@ namespace JaldeRia.Views
 
                 calendarDatas.RaiseSpecialDatesChanged();
 
-                ValidarCalendario(calendarDatas.SelectedDate);
+                ValidarTimeline(calendarDatas.SelectedDate);
 
             };
             /*Evento Calendario Clicked*/
 
             BindingContext = App.Locator.Dashboard;
 
-            // Starts null so the first ValidarCalendario waits for a real fetch.
+            // Starts null so the first ValidarTimeline waits for a real fetch.
             App.Locator.Dashboard.ListaComunicados = null;
         }
 
@@ -304,7 +304,7 @@ namespace JaldeRia.Views
                         // if the OneSignal callback has not fired yet; IdAvailable then sends it.
                         App.Locator.Dashboard.EnviarPlayerID(Login.UsuarioLocal.escola, Login.UsuarioLocal.login, Login.UsuarioLocal.token, App.playID);
                         ValidarCarousel();
-                        ValidarCalendario(null);
+                        ValidarTimeline(null);
                     }
                     else
                     {
@@ -314,7 +314,7 @@ namespace JaldeRia.Views
                         App.Locator.Dashboard.BuscarUltimosComunicados("ultima");
                         App.Locator.Dashboard.EnviarPlayerID(Login.UsuarioLocal.escola, Login.UsuarioLocal.login, Login.UsuarioLocal.token, App.playID);
                         ValidarCarousel();
-                        ValidarCalendario(null);
+                        ValidarTimeline(null);
                     }
 
                 }
@@ -381,13 +381,13 @@ namespace JaldeRia.Views
 
                 var stkNome = new StackLayout { VerticalOptions = LayoutOptions.CenterAndExpand };
 
-                var lbldisplay = new Label
+                var lblCodigo = new Label
                 {
                     IsVisible = false,
                     Style = (Style)Application.Current.Resources["labelStyle"],
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                 };
-                lbldisplay.SetBinding(Label.TextProperty, "codigo");
+                lblCodigo.SetBinding(Label.TextProperty, "codigo");
 
                 var lblnome = new Label
                 {
@@ -396,7 +396,7 @@ namespace JaldeRia.Views
                 };
                 lblnome.SetBinding(Label.TextProperty, "nome");
 
-                stkNome.Children.Add(lbldisplay);
+                stkNome.Children.Add(lblCodigo);
                 stkNome.Children.Add(lblnome);
 
                 MainStackCarousel.Children.Add(stkImagem);
@@ -415,7 +415,7 @@ namespace JaldeRia.Views
             carousel.VerticalOptions = LayoutOptions.FillAndExpand;
 
             // Switching students clears the timeline and starts a new fetch. ListaComunicados is
-            // nulled so ValidarCalendario waits for the new student's data instead of redrawing
+            // nulled so ValidarTimeline waits for the new student's data instead of redrawing
             // the old list.
             carousel.ItemSelected += (sender, e) =>
             {
@@ -431,7 +431,7 @@ namespace JaldeRia.Views
                     AlunoChanged = true;
                     App.Locator.Dashboard.BuscarUltimosComunicados("ultima");
                     stkComunicados.Children.Clear();
-                    ValidarCalendario(null);
+                    ValidarTimeline(null);
                 }
             };
 
@@ -476,7 +476,7 @@ namespace JaldeRia.Views
 
                 UserDialogs.Instance.ShowLoading("");
                 App.Locator.Dashboard.BuscarUltimosComunicados("ultima");
-                ValidarCalendario(null);
+                ValidarTimeline(null);
                 
             }
             else
@@ -492,19 +492,19 @@ namespace JaldeRia.Views
         /// Waits, rechecking every second, until ListaComunicados is set, then draws the timeline.
         /// The argument is only carried through the retries: the final call always passes null.
         /// </summary>
-        public async void ValidarCalendario(DateTime? _dataTimeline)
+        public async void ValidarTimeline(DateTime? _dataTimeline)
         {
             if (App.Locator.Dashboard.ListaComunicados == null)
             {
                 await Task.Delay(1000);
-                ValidarCalendario(_dataTimeline);
+                ValidarTimeline(_dataTimeline);
             }
             else
             {
 
-                // Passing null makes CarregarCalendario hide the calendar and push the accumulated
+                // Passing null makes CarregarTimeline hide the calendar and push the accumulated
                 // special dates to it.
-                CarregarCalendario(null);
+                CarregarTimeline(null);
             }
         }
         /// <summary>
@@ -512,14 +512,14 @@ namespace JaldeRia.Views
         /// per entry type for each date. A null _dataTimeline also hides the calendar and refreshes
         /// its special dates.
         /// </summary>
-        public void CarregarCalendario(DateTime? _dataTimeline)
+        public void CarregarTimeline(DateTime? _dataTimeline)
         {
             // Cleared here, so no cards or stripes from a previous student or load remain.
             stkComunicados.Children.Clear();
             _specialDate.Clear();
-            // mandaPAI marks that a date label was already shown for the current date. Later cards
+            // dataExibida marks that a date label was already shown for the current date. Later cards
             // of the same date blank their label, so the date appears once per group.
-            bool mandaPAI = false;
+            bool dataExibida = false;
             if (_dataTimeline == null)
             {
                 stkCalendarioDatas.IsVisible = false;
@@ -534,9 +534,9 @@ namespace JaldeRia.Views
             // temboleto is shared across all dates. Upcoming slips are drawn only for the first
             // timeline entry in the whole list that has them.
             bool temboleto = false;
-            // foixml turns true as soon as any card is added. If it stays false, the "no records"
+            // temRegistro turns true as soon as any card is added. If it stays false, the "no records"
             // alert is shown at the end.
-            bool foixml = false;
+            bool temRegistro = false;
 
             foreach (var item in App.Locator.Dashboard.ListaComunicados)
             {
@@ -544,7 +544,7 @@ namespace JaldeRia.Views
                 // own entries.
                 pattern = new List<Pattern>();
                 // Reset per date so the first card of every date shows its day label again.
-                mandaPAI = false;
+                dataExibida = false;
 
                 foreach (var itemTimeline in item.TimeLine)
                 {
@@ -554,7 +554,7 @@ namespace JaldeRia.Views
                         // has none is skipped entirely, along with its stripe.
                         if (itemTimeline.boletosAVencer[0].linhaDigitavel != null && !temboleto)
                         {
-                            foreach (Boletos ite in itemTimeline.boletosAVencer)
+                            foreach (Boletos boleto in itemTimeline.boletosAVencer)
                             {
                                 // The red stripe is added once per upcoming slip, so a date with
                                 // two slips gets two red stripes.
@@ -600,24 +600,24 @@ namespace JaldeRia.Views
 
                                 var lblAula = new Label
                                 {
-                                    Text = "Boleto a vencer em " + ite.vencimento,
-                                    ClassId = ite.linhaDigitavel,
+                                    Text = "Boleto a vencer em " + boleto.vencimento,
+                                    ClassId = boleto.linhaDigitavel,
                                     TextColor = Color.Red,
                                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                                 };
 
                                 var lblComunicado = new Label
                                 {
-                                    Text = ite.tipo,
-                                    ClassId = ite.linhaDigitavel,
+                                    Text = boleto.tipo,
+                                    ClassId = boleto.linhaDigitavel,
                                     Style = (Style)Application.Current.Resources["labelStyle"],
                                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                                 };
 
                                 var lblValor = new Label
                                 {
-                                    Text = "Valor: " + ite.valor,
-                                    ClassId = ite.linhaDigitavel,
+                                    Text = "Valor: " + boleto.valor,
+                                    ClassId = boleto.linhaDigitavel,
                                     Style = (Style)Application.Current.Resources["labelStyle"],
                                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                                 };
@@ -632,9 +632,9 @@ namespace JaldeRia.Views
                                 lblData.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                                 lblData.Style = (Style)Application.Current.Resources["labelStyle"];
 
-                                // A slip card always shows its date. It sets mandaPAI without
+                                // A slip card always shows its date. It sets dataExibida without
                                 // checking it, so later cards of the same date hide theirs.
-                                mandaPAI = true;
+                                dataExibida = true;
                                 
                                 var gridCabecalho = new Grid
                                 {
@@ -670,12 +670,12 @@ namespace JaldeRia.Views
                                 tgr.NumberOfTapsRequired = 1;
                                 tgr.Tapped += async (object sender, EventArgs e) =>
                                 {
-                                    var boletoselecionado = (Label)sender;
+                                    var lblBoleto = (Label)sender;
                                     // Copies only after the user confirms. The clipboard work is
                                     // left to the platform's IClipBoard implementation.
                                     if (await DisplayAlert("Boleto", "Copiar linha digitável?", "Sim", "Não"))
                                     {
-                                        DependencyService.Get<IClipBoard>().Copiar(boletoselecionado.ClassId);
+                                        DependencyService.Get<IClipBoard>().Copiar(lblBoleto.ClassId);
                                     }
                                 };
 
@@ -688,7 +688,7 @@ namespace JaldeRia.Views
                             }
                             // Setting temboleto here stops upcoming slips of any later date from
                             // being drawn or striped.
-                            foixml = true;
+                            temRegistro = true;
                             temboleto = true;
                         }
 
@@ -780,7 +780,7 @@ namespace JaldeRia.Views
                         stkCabecalhoBoleto.Children.Add(gridCabecalho);
 
                         stkComunicados.Children.Add(stkCabecalhoBoleto);
-                        foixml = true;
+                        temRegistro = true;
                     }
 
                     // Compared only with the empty string, so a null DisciplinasFatas still
@@ -788,7 +788,7 @@ namespace JaldeRia.Views
                     if (itemTimeline.DisciplinasFatas != "")
                     {
 
-                        var stkCabecalhoFaltaOuro = new StackLayout { Spacing = 0, HorizontalOptions = LayoutOptions.FillAndExpand, Padding = new Thickness(10, 0, 10, 0) };
+                        var stkCabecalhoFalta = new StackLayout { Spacing = 0, HorizontalOptions = LayoutOptions.FillAndExpand, Padding = new Thickness(10, 0, 10, 0) };
 
                         var stkLinhaV = new StackLayout
                         {
@@ -848,10 +848,10 @@ namespace JaldeRia.Views
 
                         // Only the first card of a date shows the day label. Later cards leave the
                         // date column empty.
-                        if (mandaPAI == true)
+                        if (dataExibida == true)
                             lblData.Text = "";
                         else
-                            mandaPAI = true;
+                            dataExibida = true;
 
                         var gridCabecalho = new Grid
                         {
@@ -873,9 +873,9 @@ namespace JaldeRia.Views
                         gridCabecalho.Children.Add(lblComunicado, 2, 3, 1, 3);
                         gridCabecalho.Children.Add(lblAula, 2, 3, 2, 3);
 
-                        stkCabecalhoFaltaOuro.Children.Add(gridCabecalho);
+                        stkCabecalhoFalta.Children.Add(gridCabecalho);
 
-                        stkComunicados.Children.Add(stkCabecalhoFaltaOuro);
+                        stkComunicados.Children.Add(stkCabecalhoFalta);
 
                         var tgr = new TapGestureRecognizer();
                         tgr.NumberOfTapsRequired = 1;
@@ -885,10 +885,10 @@ namespace JaldeRia.Views
                             Navigation.PushModalAsync(new Comunicados(item.Data, "falta"), false);
                         };
 
-                        stkCabecalhoFaltaOuro.GestureRecognizers.Add(tgr);
+                        stkCabecalhoFalta.GestureRecognizers.Add(tgr);
 
-                        stkComunicados.Children.Add(stkCabecalhoFaltaOuro);
-                        foixml = true;
+                        stkComunicados.Children.Add(stkCabecalhoFalta);
+                        temRegistro = true;
                     }
 
                     // The list counts as empty when its first item has no nomeDisciplina, even if
@@ -902,7 +902,7 @@ namespace JaldeRia.Views
                         foreach (SalaVirtualModel itemSV in itemTimeline.salaVirtual)
                         {
 
-                            var stkCabecalhoSalaVirtualLima = new StackLayout
+                            var stkCabecalhoSalaVirtual = new StackLayout
                             {
                                 Spacing = 0,
                                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -977,10 +977,10 @@ namespace JaldeRia.Views
                             lblData.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                             lblData.Style = (Style)Application.Current.Resources["labelStyle"];
 
-                            if (mandaPAI == true)
+                            if (dataExibida == true)
                                 lblData.Text = "";
                             else
-                                mandaPAI = true;
+                                dataExibida = true;
 
                             var gridCabecalho = new Grid
                             {
@@ -1004,7 +1004,7 @@ namespace JaldeRia.Views
                             gridCabecalho.Children.Add(lblAula, 2, 3, 2, 4);
                             gridCabecalho.Children.Add(lblAulaPrazo, 2, 3, 3, 4);
 
-                            stkCabecalhoSalaVirtualLima.Children.Add(gridCabecalho);
+                            stkCabecalhoSalaVirtual.Children.Add(gridCabecalho);
 
                             var tgr = new TapGestureRecognizer();
                             tgr.NumberOfTapsRequired = 1;
@@ -1013,10 +1013,10 @@ namespace JaldeRia.Views
                                 Navigation.PushModalAsync(new ComunicadosDetalhes(itemSV.url, "Sala Virtual"), false);
                             };
 
-                            stkCabecalhoSalaVirtualLima.GestureRecognizers.Add(tgr);
-                            stkComunicados.Children.Add(stkCabecalhoSalaVirtualLima);
+                            stkCabecalhoSalaVirtual.GestureRecognizers.Add(tgr);
+                            stkComunicados.Children.Add(stkCabecalhoSalaVirtual);
 
-                            foixml = true;
+                            temRegistro = true;
                         }
 
                     }
@@ -1093,10 +1093,10 @@ namespace JaldeRia.Views
                             lblData.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                             lblData.Style = (Style)Application.Current.Resources["labelStyle"];
 
-                            if (mandaPAI == true)
+                            if (dataExibida == true)
                                 lblData.Text = "";
                             else
-                                mandaPAI = true;
+                                dataExibida = true;
 
                             var gridCabecalho = new Grid
                             {
@@ -1131,7 +1131,7 @@ namespace JaldeRia.Views
                             stkCabecalhoComunicado.GestureRecognizers.Add(tgr);
 
                             stkComunicados.Children.Add(stkCabecalhoComunicado);
-                            foixml = true;
+                            temRegistro = true;
                         }
                     }
 
@@ -1214,10 +1214,10 @@ namespace JaldeRia.Views
                             lblData.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                             lblData.Style = (Style)Application.Current.Resources["labelStyle"];
 
-                            if (mandaPAI == true)
+                            if (dataExibida == true)
                                 lblData.Text = "";
                             else
-                                mandaPAI = true;
+                                dataExibida = true;
 
                             var gridCabecalho = new Grid
                             {
@@ -1252,7 +1252,7 @@ namespace JaldeRia.Views
 
                             stkCabecalhoOcorrencia.GestureRecognizers.Add(tgr);
                             stkComunicados.Children.Add(stkCabecalhoOcorrencia);
-                            foixml = true;
+                            temRegistro = true;
                         }
                     }
 
@@ -1261,7 +1261,7 @@ namespace JaldeRia.Views
                     {
                         pattern.Add(new Pattern { WidthPercent = 1, HightPercent = 0.25f, Color = Color.FromHex(Application.Current.Resources["opcaoAULStyle"].ToString()) });
 
-                        var stkCabecalhoAulaAlternativa4 = new StackLayout
+                        var stkCabecalhoAula = new StackLayout
                         {
                             Spacing = 0,
                             HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -1323,10 +1323,10 @@ namespace JaldeRia.Views
                         lblData.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                         lblData.Style = (Style)Application.Current.Resources["labelStyle"];
 
-                        if (mandaPAI == true)
+                        if (dataExibida == true)
                             lblData.Text = "";
                         else
-                            mandaPAI = true;
+                            dataExibida = true;
 
                         var gridCabecalho = new Grid
                         {
@@ -1349,7 +1349,7 @@ namespace JaldeRia.Views
                         gridCabecalho.Children.Add(lblComunicado, 2, 3, 1, 4);
                         gridCabecalho.Children.Add(lblAula, 2, 3, 2, 4);
 
-                        stkCabecalhoAulaAlternativa4.Children.Add(gridCabecalho);
+                        stkCabecalhoAula.Children.Add(gridCabecalho);
 
                         var tgr = new TapGestureRecognizer();
                         tgr.NumberOfTapsRequired = 1;
@@ -1360,10 +1360,10 @@ namespace JaldeRia.Views
 
                         };
 
-                        stkCabecalhoAulaAlternativa4.GestureRecognizers.Add(tgr);
+                        stkCabecalhoAula.GestureRecognizers.Add(tgr);
 
-                        stkComunicados.Children.Add(stkCabecalhoAulaAlternativa4);
-                        foixml = true;
+                        stkComunicados.Children.Add(stkCabecalhoAula);
+                        temRegistro = true;
                     }
 
                 }
@@ -1395,7 +1395,7 @@ namespace JaldeRia.Views
             UserDialogs.Instance.HideLoading();
 
             // Shown only when no card of any type was added for any date.
-            if (!foixml)
+            if (!temRegistro)
             {
                 DisplayAlert("HOME", "Nenhum registro encontrado.", "OK");
             }

@@ -13,7 +13,7 @@ namespace JaldeRia.Views.Menu
         private static MasterPage _MainPage { get; set; }
         MenuPage _menuPage = new MenuPage();
 
-        public MasterPage(string TargetType)
+        public MasterPage(string pagina)
         {
             InitializeComponent();
 
@@ -33,7 +33,7 @@ namespace JaldeRia.Views.Menu
 
             try
             {
-                switch (TargetType)
+                switch (pagina)
                 {
                     case "Dashboard":
                         Detail = new NavigationPage(new Dashboard());
@@ -56,9 +56,8 @@ namespace JaldeRia.Views.Menu
                 }
                 _MainPage.MasterBehavior = MasterBehavior.SplitOnLandscape;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var aux = ex.Message;
             }
         }
 

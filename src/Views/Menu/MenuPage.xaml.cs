@@ -58,12 +58,10 @@ namespace JaldeRia.Views.Menu
                     stkCabecalho.Padding = new Thickness(0, 0, 0, 0);
                     break;
                 case Device.iOS:
-                    int topPadding = 28;
-                    stkCabecalho.Padding = new Thickness(0, topPadding, 0, 0);
+                    stkCabecalho.Padding = new Thickness(0, 28, 0, 0);
                     break;
                 default:
-                    int topPadding2 = 0;
-                    stkCabecalho.Padding = new Thickness(0, topPadding2, 0, 0);
+                    stkCabecalho.Padding = new Thickness(0, 0, 0, 0);
                     break;
             }
         }
@@ -132,51 +130,51 @@ namespace JaldeRia.Views.Menu
                         // leaves it blank.
                         stkListMenu.Children.Clear();
                         List<MenuPageItem> masterPageItems = new List<MenuPageItem>();
-                        List<AcessoModel> judi = await _apiAluno.AlunoAcessos(Login.UsuarioLocal.token, Dashboard.AlunoSelecionado.codigo);
+                        List<AcessoModel> acessos = await _apiAluno.AlunoAcessos(Login.UsuarioLocal.token, Dashboard.AlunoSelecionado.codigo);
                         // The outer index is a display slot and the inner loop looks for the one
                         // access code that belongs to it. The menu order is therefore fixed
                         // whatever order the API returns: AUL, FLT, OCO, NOP, BOL, COM, FIN, ESC,
-                        // CAV. Slot 6 has no code. Every slot up to CAV's (9) is visited, however
+                        // CAV. MSG's slot has no code. Every slot up to CAV's is visited, however
                         // few accesses the API returns.
-                        for (int index = 0; index <= 9; index++)
+                        for (int index = 0; index <= (int)Enums.Menu.CAV; index++)
                         {
-                            foreach (var boo in judi)
+                            foreach (var item in acessos)
                             {
                                 // The access code is used as id, label and icon key, so
                                 // CellMenuOpcao has to map codes to text and images.
                                 MenuPageItem menuPageItem = new MenuPageItem()
                                 {
-                                    Id = boo.acesso,
-                                    Descricao = boo.acesso,
-                                    Icon = boo.acesso
+                                    Id = item.acesso,
+                                    Descricao = item.acesso,
+                                    Icon = item.acesso
                                 };
 
-                                if (index == 0)
+                                if (index == (int)Enums.Menu.AUL)
                                 {
                                     // An access is only shown when its permission flag is true. An
                                     // access code listed twice is added twice.
-                                    if (boo.acesso == Enums.Menu.AUL.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.AUL.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
                                 }
-                                if (4 == index)
+                                if (index == (int)Enums.Menu.BOL)
                                 {
-                                    if (boo.acesso == Enums.Menu.BOL.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.BOL.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
                                 }
-                                if (5 == index)
+                                if (index == (int)Enums.Menu.COM)
                                 {
-                                    if (boo.acesso == Enums.Menu.COM.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.COM.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
                                 }
-                                if (7 == index)
+                                if (index == (int)Enums.Menu.FIN)
                                 {
-                                    if (boo.acesso == Enums.Menu.FIN.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.FIN.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                         // This flag is only ever set to true here, so it stays set
@@ -184,39 +182,39 @@ namespace JaldeRia.Views.Menu
                                         Login.UsuarioLocal.menuFinanceiro = true;
                                     }
                                 }
-                                if (1 == index)
+                                if (index == (int)Enums.Menu.FLT)
                                 {
-                                    if (boo.acesso == Enums.Menu.FLT.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.FLT.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
                                 }
-                                if (3 == index)
+                                if (index == (int)Enums.Menu.NOP)
                                 {
-                                    if (boo.acesso == Enums.Menu.NOP.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.NOP.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
                                 }
-                                if (2 == index)
+                                if (index == (int)Enums.Menu.OCO)
                                 {
-                                    if (boo.acesso == Enums.Menu.OCO.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.OCO.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
                                 }
-                                if (8 == index)
+                                if (index == (int)Enums.Menu.ESC)
                                 {
-                                    if (boo.acesso == Enums.Menu.ESC.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.ESC.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                         // Like menuFinanceiro, this is set here but never cleared.
                                         Login.UsuarioLocal.menuTransito = true;
                                     }
                                 }
-                                if (9 == index)
+                                if (index == (int)Enums.Menu.CAV)
                                 {
-                                    if (boo.acesso == Enums.Menu.CAV.ToString() && boo.permissao)
+                                    if (item.acesso == Enums.Menu.CAV.ToString() && item.permissao)
                                     {
                                         masterPageItems.Add(menuPageItem);
                                     }
