@@ -67,11 +67,11 @@ namespace JaldeRia.API
         /// Returns the raw access list. The catch replaces the message with a generic one, so
         /// callers cannot tell a session expiry from a network error.
         /// </summary>
-        public async Task<List<AcessoModel>> AlunoAcessos(string token, string login)
+        public async Task<List<AcessoModel>> AlunoAcessos(string token, string codigo)
         {
             try
             {
-                var uri = new Uri(string.Format("{0}Aluno/Acessos?token={1}&codigo={2}", APIInformation.UrlAcessoEducacionalWeb, token, login));
+                var uri = new Uri(string.Format("{0}Aluno/Acessos?token={1}&codigo={2}", APIInformation.UrlAcessoEducacionalWeb, token, codigo));
                 using (var _client = new HttpClient())
                 {
                     using (var _response = await _client.GetAsync(uri))
@@ -119,11 +119,11 @@ namespace JaldeRia.API
         /// Calls the same endpoint as AlunoAcessos and maps each access code to a label, keeping
         /// only the entries that have permissao true.
         /// </summary>
-        public async Task<List<PedagogicoModel>> PedagogicoAcessos(string token, string login)
+        public async Task<List<PedagogicoModel>> PedagogicoAcessos(string token, string codigo)
         {
             try
             {
-                var uri = new Uri(string.Format("{0}Aluno/Acessos?token={1}&codigo={2}", APIInformation.UrlAcessoEducacionalWeb, token, login));
+                var uri = new Uri(string.Format("{0}Aluno/Acessos?token={1}&codigo={2}", APIInformation.UrlAcessoEducacionalWeb, token, codigo));
                 using (var _client = new HttpClient())
                 {
                     using (var _response = await _client.GetAsync(uri))
@@ -155,8 +155,8 @@ namespace JaldeRia.API
                             throw new Exception("Sessão expirada. Faça login novamente.");
                         }
 
-                        List<PedagogicoModel> pe = new List<PedagogicoModel>();
-                        bool notas = false;
+                        List<PedagogicoModel> pedagogicos = new List<PedagogicoModel>();
+                        bool aulasAdicionada = false;
                         foreach (var model in _resultado)
                         {
                             // Each model is relabelled in place. The later checks compare against
@@ -164,33 +164,33 @@ namespace JaldeRia.API
                             if (model.acesso == "COM")
                             {
                                 model.acesso = "Comunicados - Faltas - Ocorrências";
-                                pe.Add(model);
+                                pedagogicos.Add(model);
                             }
 
                             if (model.acesso == "BOL")
                             {
                                 model.acesso = "Boletim";
-                                pe.Add(model);
+                                pedagogicos.Add(model);
                             }
 
                             // AUL and SV share the "Aulas" entry and only the first permitted one
                             // found is kept. Later AUL or SV entries are dropped.
-                            if ((model.acesso == "AUL" || model.acesso == "SV") && model.permissao && !notas)
+                            if ((model.acesso == "AUL" || model.acesso == "SV") && model.permissao && !aulasAdicionada)
                             {
-                                notas = true;
+                                aulasAdicionada = true;
                                 model.acesso = "Aulas";
-                                pe.Add(model);
+                                pedagogicos.Add(model);
                             }
 
                             if (model.acesso == "NOP")
                             {
                                 model.acesso = "Notas";
-                                pe.Add(model);
+                                pedagogicos.Add(model);
                             }
                         }
 
                         // Codes without a label are dropped before the permission filter.
-                        return pe.Where(r=> r.permissao == true).ToList();
+                        return pedagogicos.Where(r=> r.permissao == true).ToList();
 
                     }
                 }

@@ -18,12 +18,10 @@ namespace JaldeRia.API
         public async Task<List<ListaAulasModel>> BuscarAulas(string token, string escola, string etapa, string codigo, string turma, DateTime? data)
         {
 
-            var tipo = "ultima";
+            var dataConsulta = "ultima";
             if (data != null)
             {
-                var data1 = Convert.ToDateTime(data);
-                data1 = data1.Date;
-                tipo = data1.ToString("MM/dd/yyyy");
+                dataConsulta = data.Value.ToString("MM/dd/yyyy");
 
             }
 
@@ -32,7 +30,7 @@ namespace JaldeRia.API
             try
             {
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/SalaVirtualConteudo?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&turma={turma}&qtde=0&pagina=1&data={tipo}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/SalaVirtualConteudo?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&turma={turma}&qtde=0&pagina=1&data={dataConsulta}");
 
 
                 using (var _client = new HttpClient())
@@ -58,9 +56,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<ListaAulasModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<ListaAulasModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)
@@ -134,7 +130,7 @@ namespace JaldeRia.API
             {
 
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/listarDisciplinasAluno?token={token}&escola={escola}&codigo={codigo}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/listarDisciplinasAluno?token={token}&escola={escola}&codigo={codigo}");
 
 
                 using (var _client = new HttpClient())
@@ -160,9 +156,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<DisciplinasModel>(response1);
+                        var json = JsonConvert.DeserializeObject<DisciplinasModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

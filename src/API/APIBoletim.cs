@@ -15,7 +15,7 @@ namespace JaldeRia.API
             try
             {
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Boletim?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&curso={curso}&fase={fase}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Boletim?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&curso={curso}&fase={fase}");
 
 
                 using (var _client = new HttpClient())
@@ -41,9 +41,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<BoletimModel>(response1);
+                        var json = JsonConvert.DeserializeObject<BoletimModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

@@ -198,44 +198,39 @@ namespace JaldeRia.API
 
                         // Only messages whose codigoDestino equals the caller's code are marked as
                         // read. Messages the student sent are left unchanged.
-                        var mensagensDeMim = _resultado.Where(m => m.codigoDestino == codigo).ToList();
+                        var mensagensParaMim = _resultado.Where(m => m.codigoDestino == codigo).ToList();
 
-                        foreach (var mensagem in mensagensDeMim)
+                        foreach (var mensagem in mensagensParaMim)
                         {
                             if (mensagem.lido == false)
                             {
                                 var uriLer = new Uri(string.Format("{0}MensagensNovo/gravarLido?JSON&token={1}&escola={2}&codigoDestino={3}&lista={4}", APIInformation.UrlAcessoEducacionalWeb, token, escola, mensagem.codigoDestino, mensagem.idMensagemDestino));
-                                using (var _client2 = new HttpClient())
+                                using (var _response2 = await _client.GetAsync(uriLer))
                                 {
-                                    // The request goes through _client, not _client2, so _client2
-                                    // is created and disposed without being used.
-                                    using (var _response2 = await _client.GetAsync(uriLer))
+                                    if (!_response2.IsSuccessStatusCode)
                                     {
-                                        if (!_response2.IsSuccessStatusCode)
+                                        switch (_response2.StatusCode)
                                         {
-                                            switch (_response2.StatusCode)
-                                            {
-                                                case System.Net.HttpStatusCode.Unauthorized:
-                                                case System.Net.HttpStatusCode.Forbidden:
-                                                case System.Net.HttpStatusCode.InternalServerError:
-                                                    throw new System.UnauthorizedAccessException("Erro ao buscar informação no servidor");
-                                                case System.Net.HttpStatusCode.NotFound:
-                                                case System.Net.HttpStatusCode.ServiceUnavailable:
-                                                    throw new InvalidOperationException("Verifique sua conexão com a internet");
-                                                default:
-                                                    throw new InvalidOperationException("Erro desconhecido ao buscar informação, entre em contato conosco.");
-                                            }
+                                            case System.Net.HttpStatusCode.Unauthorized:
+                                            case System.Net.HttpStatusCode.Forbidden:
+                                            case System.Net.HttpStatusCode.InternalServerError:
+                                                throw new System.UnauthorizedAccessException("Erro ao buscar informação no servidor");
+                                            case System.Net.HttpStatusCode.NotFound:
+                                            case System.Net.HttpStatusCode.ServiceUnavailable:
+                                                throw new InvalidOperationException("Verifique sua conexão com a internet");
+                                            default:
+                                                throw new InvalidOperationException("Erro desconhecido ao buscar informação, entre em contato conosco.");
                                         }
+                                    }
 
-                                        var _resultadoLeitura = JsonConvert.DeserializeObject<GravarLidoModel>(_response2.Content.ReadAsStringAsync().Result);
+                                    var _resultadoLeitura = JsonConvert.DeserializeObject<GravarLidoModel>(_response2.Content.ReadAsStringAsync().Result);
 
-                                        // A false retorno stops the loop. Messages marked before
-                                        // it stay marked on the server even though the caller gets
-                                        // an exception.
-                                        if (!_resultadoLeitura.retorno)
-                                        {
-                                            throw new Exception("Erro ao buscar informação no servidor");
-                                        }
+                                    // A false retorno stops the loop. Messages marked before
+                                    // it stay marked on the server even though the caller gets
+                                    // an exception.
+                                    if (!_resultadoLeitura.retorno)
+                                    {
+                                        throw new Exception("Erro ao buscar informação no servidor");
                                     }
                                 }
                             }

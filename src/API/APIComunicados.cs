@@ -25,7 +25,7 @@ namespace JaldeRia.API
             try
             {
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Aulas/json?token={token}&escola={escola}&etapa={etapa}&turma={turma}&codigo={codigo}&qtde=99&pagina=1"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Aulas/json?token={token}&escola={escola}&etapa={etapa}&turma={turma}&codigo={codigo}&qtde=99&pagina=1");
 
 
                 using (var _client = new HttpClient())
@@ -51,9 +51,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<FaltasModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<FaltasModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)
@@ -90,7 +88,7 @@ namespace JaldeRia.API
             try
             {
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Ocorrencias/json?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&qtde=99&pagina=1"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Ocorrencias/json?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&qtde=99&pagina=1");
 
 
                 using (var _client = new HttpClient())
@@ -116,9 +114,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<OcorrenciasModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<OcorrenciasModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)
@@ -164,7 +160,7 @@ namespace JaldeRia.API
             try
             {
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Comunicados/json?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&qtde=99&pagina=1"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Comunicados/json?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&qtde=99&pagina=1");
 
 
                 using (var _client = new HttpClient())
@@ -193,9 +189,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<ComunicadosModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<ComunicadosModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)
@@ -239,7 +233,7 @@ namespace JaldeRia.API
             {
 
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/timeline?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&turma={turma}&qtde=0&pagina=1&data={data}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/timeline?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&turma={turma}&qtde=0&pagina=1&data={data}");
 
 
                 using (var _client = new HttpClient())
@@ -268,9 +262,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<ListaComunicadosModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<ListaComunicadosModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

@@ -15,7 +15,7 @@ namespace JaldeRia.API
         {
             try
             {
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoUnaEducacao}/api/css/BuscarCSS/{codigoCss}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoUnaEducacao}/api/css/BuscarCSS/{codigoCss}");
 
 
                 using (var _client = new HttpClient())
@@ -42,9 +42,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<Models.CSSModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<Models.CSSModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

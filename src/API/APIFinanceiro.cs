@@ -18,7 +18,7 @@ namespace JaldeRia.API
             {
 
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Financeiro/json?token={token}&escola={escola}&codigo={codigo}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/Financeiro/json?token={token}&escola={escola}&codigo={codigo}");
 
 
                 using (var _client = new HttpClient())
@@ -47,9 +47,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<List<FinanceiroModel>>(response1);
+                        var json = JsonConvert.DeserializeObject<List<FinanceiroModel>>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

@@ -21,7 +21,7 @@ namespace JaldeRia.API
                 Latitude = Latitude.Replace(",", ".");
                 Longitude = Longitude.Replace(",", ".");
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Portaria/LocalizacaoGravar/json?token={token}&escola={escola}&Latitude={Latitude}&Longitude={Longitude}&situacao={situacao}&listaAlunos={codigo}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Portaria/LocalizacaoGravar/json?token={token}&escola={escola}&Latitude={Latitude}&Longitude={Longitude}&situacao={situacao}&listaAlunos={codigo}");
 
 
                 using (var _client = new HttpClient())
@@ -47,9 +47,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<GPSModel>(response1);
+                        var json = JsonConvert.DeserializeObject<GPSModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)
@@ -93,7 +91,7 @@ namespace JaldeRia.API
                     throw new UnauthorizedAccessException("Informe o código do colégio");
                 }
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/obterLocalizacaoColegio?token={token}&escola={escola}&codigo={codigo}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/obterLocalizacaoColegio?token={token}&escola={escola}&codigo={codigo}");
 
 
                 using (var _client = new HttpClient())
@@ -119,9 +117,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<LocalizacaoColegioModel>(response1);
+                        var json = JsonConvert.DeserializeObject<LocalizacaoColegioModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

@@ -14,7 +14,7 @@ namespace JaldeRia.API
         {
             try
             {
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Acess/Login/json?escola={escola}&login={Uri.EscapeDataString(login)}&senha={Uri.EscapeDataString(senha)}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Acess/Login/json?escola={escola}&login={Uri.EscapeDataString(login)}&senha={Uri.EscapeDataString(senha)}");
 
 
                 using (var _client = new HttpClient())
@@ -39,9 +39,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<LoginModel>(response1);
+                        var json = JsonConvert.DeserializeObject<LoginModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

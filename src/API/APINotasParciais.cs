@@ -16,7 +16,7 @@ namespace JaldeRia.API
             {
 
 
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/NotasParciais?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&curso={curso}&fase={fase}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/NotasParciais?token={token}&escola={escola}&etapa={etapa}&codigo={codigo}&curso={curso}&fase={fase}");
 
 
                 using (var _client = new HttpClient())
@@ -42,9 +42,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<NotasParciaisModel>(response1);
+                        var json = JsonConvert.DeserializeObject<NotasParciaisModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

@@ -16,7 +16,7 @@ namespace JaldeRia.API
         {
             try
             {
-                var uri = new Uri(string.Format($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/gravarPlayerId?escola={escola}&codigo={codigo}&token={token}&playerID={playerId}"));
+                var uri = new Uri($"{APIInformation.UrlAcessoEducacionalWeb}Aluno/gravarPlayerId?escola={escola}&codigo={codigo}&token={token}&playerID={playerId}");
 
 
                 using (var _client = new HttpClient())
@@ -41,9 +41,7 @@ namespace JaldeRia.API
                             }
                         }
 
-                        var response1 = response.Content.ReadAsStringAsync().Result;
-
-                        var json = JsonConvert.DeserializeObject<DeviceModel>(response1);
+                        var json = JsonConvert.DeserializeObject<DeviceModel>(response.Content.ReadAsStringAsync().Result);
 
 
                         if (json == null)

@@ -69,7 +69,7 @@ namespace JaldeRia.Data
         /// </summary>
         /// <param name="item"></param>
         /// <returns></returns>
-        public int UpdatCanais(CanalModel item)
+        public int UpdateCanais(CanalModel item)
         {
             return database.Update(item);
         }

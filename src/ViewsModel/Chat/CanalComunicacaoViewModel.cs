@@ -81,7 +81,7 @@ namespace JaldeRia.ViewsModel.Chat
                         foreach (CanalModel canal in Canais)
                         {
                             Database db = new Database();
-                            db.UpdatCanais(canal);
+                            db.UpdateCanais(canal);
                         }
                     }
 
