@@ -130,10 +130,10 @@ namespace JaldeRia.Elements
                     var position = await GetCurrentLocation();
 
                     // The icon and the shared flag switch on only after a position was obtained
-                    // and passed to GPS with "HAB".
+                    // and passed to AtivarGps with "HAB".
                     if (position != null)
                     {
-                        App.Locator.EstouChegando.GPS(lblAlunoCodigo.Text, position.Latitude.ToString(), position.Longitude.ToString(), "HAB");
+                        App.Locator.EstouChegando.AtivarGps(lblAlunoCodigo.Text, position.Latitude.ToString(), position.Longitude.ToString(), "HAB");
                         btnGps.Image = "gpsativo";
                         Views.EstouChegando.ESC_Ativo = true;
                     }

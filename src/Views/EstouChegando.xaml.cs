@@ -184,7 +184,7 @@ namespace JaldeRia.Views
                 // AlunoModel gives null here.
                 var aluno = e.Item as AlunoModel;
 
-                App.Locator.EstouChegando.localizacaoColegio(aluno.codigo);
+                App.Locator.EstouChegando.BuscarLocalizacaoColegio(aluno.codigo);
 
                 AbrirMapa();
 
@@ -195,7 +195,7 @@ namespace JaldeRia.Views
         }
 
         /// <summary>
-        /// Polls once every 1000 ms until localizacaoColegio has filled LocalizacaoColegio, then
+        /// Polls once every 1000 ms until BuscarLocalizacaoColegio has filled LocalizacaoColegio, then
         /// shows the map button or the activation hint. Each retry is a new async call, so it keeps
         /// going with no limit while the location stays null.
         /// </summary>

@@ -62,8 +62,7 @@ namespace JaldeRia.ViewsModel
         {
             try
             {
-                LayoutCSS layout = new LayoutCSS();
-                await layout.BuscarLayoutCSS();
+                await new LayoutCSS().BuscarLayoutCSS();
             }
             catch (System.Exception e)
             {

@@ -43,7 +43,7 @@ namespace JaldeRia.ViewsModel
             }
         }
 
-        public async void localizacaoColegio(string codigo)
+        public async void BuscarLocalizacaoColegio(string codigo)
         {
             try
             {
@@ -54,7 +54,7 @@ namespace JaldeRia.ViewsModel
             }
         }
 
-        public async void GPS(string codigo, string latitude, string longitude, string situacao)
+        public async void AtivarGps(string codigo, string latitude, string longitude, string situacao)
         {
             try
             {

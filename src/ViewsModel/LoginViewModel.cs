@@ -118,8 +118,8 @@ namespace JaldeRia.ViewsModel
                             Login.UsuarioLocal = login;
                             if (login != null)
                             {
-                                Database loginLogado = new Database();
-                                loginLogado.SaveUser(login);
+                                Database db = new Database();
+                                db.SaveUser(login);
                             }
 
 
@@ -162,8 +162,7 @@ namespace JaldeRia.ViewsModel
             }
             else
             {
-                LayoutCSS layout = new LayoutCSS();
-                await layout.BuscarLayoutCSS();
+                await new LayoutCSS().BuscarLayoutCSS();
             }
         }
         public async void BuscarColegio()
@@ -187,8 +186,7 @@ namespace JaldeRia.ViewsModel
 
                 // Setting Estilo here is what releases the BuscarCSS polling loop.
                 App.Locator.Login.Estilo = colegio.estilo;
-                LayoutCSS layout = new LayoutCSS();
-                await layout.BuscarLayoutCSS();
+                await new LayoutCSS().BuscarLayoutCSS();
             }
             catch (Exception e)
             {

@@ -19,7 +19,7 @@ namespace JaldeRia.ViewsModel
 
         private List<Disciplina> _disciplinanotas;
 
-        private List<FaseModel> _trimetres;
+        private List<FaseModel> _trimestres;
 
 
 
@@ -45,10 +45,10 @@ namespace JaldeRia.ViewsModel
 
         public List<FaseModel> Trimestres
         {
-            get { return _trimetres; }
+            get { return _trimestres; }
             set
             {
-                _trimetres = value;
+                _trimestres = value;
                 OnPropertyChanged("Trimestres");
             }
         }

@@ -31,7 +31,7 @@ namespace JaldeRia.ViewsModel
         }
 
 
-        APIChat _apiCanais = new APIChat();
+        APIChat _apiChat = new APIChat();
 
 
 
@@ -53,7 +53,7 @@ namespace JaldeRia.ViewsModel
 
                 #region Notificacoes
 
-                Notificacoes = await _apiCanais.BuscarNotificacoes(Login.UsuarioLocal.token,
+                Notificacoes = await _apiChat.BuscarNotificacoes(Login.UsuarioLocal.token,
                                                             Login.UsuarioLocal.escola,
                                                             Login.UsuarioLocal.login);
                 
@@ -74,7 +74,6 @@ namespace JaldeRia.ViewsModel
             }
             catch (Exception err)
             {
-                var erro = err.Message;
 
 
                 // Only an error message containing "Sessão expirada" logs the user off; any other

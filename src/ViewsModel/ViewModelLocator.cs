@@ -124,7 +124,7 @@ namespace JaldeRia.ViewsModel
             }
         }
 
-        public CanalComunicacaoViewModel CanalComunincacao
+        public CanalComunicacaoViewModel CanalComunicacao
         {
             get
             {

@@ -43,7 +43,7 @@ namespace JaldeRia.Views.Chat
 
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
-            BindingContext = App.Locator.CanalComunincacao;
+            BindingContext = App.Locator.CanalComunicacao;
 
             // On iOS the header is padded down by 10 to clear the status bar. Other platforms get
             // no offset.
@@ -90,10 +90,10 @@ namespace JaldeRia.Views.Chat
             // A null Canais means "not loaded yet". BuscarCanalCom polls for it, so it must be
             // cleared before the fetch starts, or the previous student's channels would be bound
             // at once.
-            App.Locator.CanalComunincacao.Canais = null;
+            App.Locator.CanalComunicacao.Canais = null;
 
             CarregarCSS();
-            App.Locator.CanalComunincacao.BuscarCanalCom(Dashboard.AlunoSelecionado.codigo);
+            App.Locator.CanalComunicacao.BuscarCanalCom(Dashboard.AlunoSelecionado.codigo);
             
         }
 
@@ -248,9 +248,9 @@ namespace JaldeRia.Views.Chat
 
                     // Reset to null so BuscarCanalCom waits for the new student's channels instead
                     // of showing the old ones.
-                    App.Locator.CanalComunincacao.Canais = null;
+                    App.Locator.CanalComunicacao.Canais = null;
 
-                    App.Locator.CanalComunincacao.BuscarCanalCom(Dashboard.AlunoSelecionado.codigo);
+                    App.Locator.CanalComunicacao.BuscarCanalCom(Dashboard.AlunoSelecionado.codigo);
                     BuscarCanalCom();
                 }
 
@@ -290,7 +290,7 @@ namespace JaldeRia.Views.Chat
 
             // Polls once a second until the view model fills Canais. A fetch that never sets it
             // keeps this loop running.
-            if (App.Locator.CanalComunincacao.Canais == null)
+            if (App.Locator.CanalComunicacao.Canais == null)
             {
                 await Task.Delay(1000);
                 BuscarCanalCom();

@@ -74,7 +74,7 @@ namespace JaldeRia.Views.Popup
             Dashboard.AlunoSelecionado = null;
             App.Locator.Dashboard.CarouselViews = null;
             App.Locator.Dashboard.ListaComunicados = null;
-            App.Locator.CanalComunincacao.Canais = null;
+            App.Locator.CanalComunicacao.Canais = null;
             Application.Current.MainPage = new Login();
             Acr.UserDialogs.UserDialogs.Instance.HideLoading();
         }

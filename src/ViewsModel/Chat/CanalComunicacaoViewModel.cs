@@ -96,7 +96,6 @@ namespace JaldeRia.ViewsModel.Chat
             }
             catch (Exception err)
             {
-                var erro = err.Message;
 
 
                 // An expired session logs off; other errors only hide the loading dialog.

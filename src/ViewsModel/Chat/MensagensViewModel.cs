@@ -71,7 +71,6 @@ namespace JaldeRia.ViewsModel.Chat
             }
             catch (Exception err)
             {
-                var erro = err.Message;
                 
                 // An expired session logs off; other errors only hide the loading dialog.
                 if (err.Message.Contains("Sessão expirada"))
@@ -131,7 +130,6 @@ namespace JaldeRia.ViewsModel.Chat
             catch (Exception err)
             {
 
-                var erro = err.Message;
                 
                 // As when loading, only an expired session logs the user off.
                 if (err.Message.Contains("Sessão expirada"))
