@@ -36,7 +36,7 @@ namespace JaldeRia.Elements
             };
             lblNota.SetBinding(Label.TextProperty, nameof(Disciplina.nota));
 
-            var btnNota = new Frame
+            var frameNota = new Frame
             {
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -61,10 +61,9 @@ namespace JaldeRia.Elements
             // This is the same resource as the badge background, so the badge blends into the
             // header and only the label's opacity sets it apart. The key must exist and hold a hex
             // color string, or construction throws.
-            var colorPrimarioStyle = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());
             Grid gridLayout = new Grid
             {
-                BackgroundColor = colorPrimarioStyle,
+                BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString()),
                 RowDefinitions =
                 {
                     new RowDefinition {Height = new GridLength (40)}
@@ -95,7 +94,7 @@ namespace JaldeRia.Elements
                         Padding= new Thickness(10,5,20,5),
                         Children =
                         {
-                            btnNota
+                            frameNota
                         }
                         },
                         1, 0

@@ -12,9 +12,9 @@ namespace JaldeRia.Elements
             // Application.Current must be set, and the key must exist and hold a hex colour
             // string, or building the cell throws. With Spacing 0, the bottom padding of 10 is the
             // only gap between rows.
-            StackLayout workzone = new StackLayout
+            StackLayout stack = new StackLayout
             {
-                Spacing = (double)0,
+                Spacing = 0,
                 BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundAppStyle"].ToString()),
                 Orientation = StackOrientation.Vertical,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -79,8 +79,8 @@ namespace JaldeRia.Elements
 
             // Nothing is bound to the binding context, so every row shows the same tile and
             // caption.
-            workzone.Children.Add(frame);
-            View = workzone;
+            stack.Children.Add(frame);
+            View = stack;
         }
     }
 }

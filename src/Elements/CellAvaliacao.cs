@@ -24,13 +24,6 @@ namespace JaldeRia.Elements
                 Padding = new Thickness(10, 0, 0, 10),
             };
 
-            BoxView lineBox = new BoxView
-            {
-                HeightRequest = 0.5,
-                Color = Color.FromHex("#99AAC3"),
-                HorizontalOptions = LayoutOptions.FillAndExpand
-            };
-
             var lblDescricao = new Label
             {
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),

@@ -90,14 +90,14 @@ namespace JaldeRia.Elements
                 Spacing = 0,
             };
 
-            Label disciplinaLabel = new Label()
+            Label tituloLabel = new Label()
             {
                 FontAttributes = FontAttributes.Bold,
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
-            disciplinaLabel.SetBinding(Label.TextProperty, new Binding("titulo"));
-            disciplinaLabel.Style = (Style)Xamarin.Forms.Application.Current.Resources["labelStyle"];
-            stack.Children.Add(disciplinaLabel);
+            tituloLabel.SetBinding(Label.TextProperty, new Binding("titulo"));
+            tituloLabel.Style = (Style)Xamarin.Forms.Application.Current.Resources["labelStyle"];
+            stack.Children.Add(tituloLabel);
             
             // The date goes first, then the separator, then the title.
             boxEvento.Children.Add(stackDataEvento);

@@ -27,13 +27,6 @@ namespace JaldeRia.Elements
                 Padding = new Thickness(0, 0, 0, 10),
             };
 
-            BoxView boxCima = new BoxView
-            {
-                HeightRequest = 0.5,
-                Color = Color.FromHex("#99AAC3"),
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-            };
-
             StackLayout stackCima = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
@@ -111,20 +104,14 @@ namespace JaldeRia.Elements
             {
                 if (btnGps.Image.File == "gps")
                 {
-                    var hasPermission = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Location);
+                    var permissionStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Location);
 
                     // A request is made whenever the status is not Granted, e.g. Unknown when
                     // never asked. Whatever it returns, the flow goes on, and without a position
                     // the button stays off.
-                    if (hasPermission != PermissionStatus.Granted)
+                    if (permissionStatus != PermissionStatus.Granted)
                     {
-                        var requestPermission = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Location);
-
-                        if (requestPermission.ContainsKey(Permission.Location))
-                        {
-                            var requestStatusPermission = requestPermission[Permission.Location];
-                        }
-
+                        await CrossPermissions.Current.RequestPermissionsAsync(Permission.Location);
                     }
 
                     var position = await GetCurrentLocation();
@@ -204,9 +191,6 @@ namespace JaldeRia.Elements
             {
             }
 
-
-            if (position == null)
-                return null;
 
             return position;
         }

@@ -97,14 +97,14 @@ namespace JaldeRia.Elements
                 
             };
 
-            Label disciplinaLabel = new Label()
+            Label tituloLabel = new Label()
             {
                 FontAttributes = FontAttributes.Bold,
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
-            disciplinaLabel.SetBinding(Label.TextProperty, new Binding("titulo"));
-            disciplinaLabel.Style = (Style)Xamarin.Forms.Application.Current.Resources["labelStyle"];
-            stack.Children.Add(disciplinaLabel);
+            tituloLabel.SetBinding(Label.TextProperty, new Binding("titulo"));
+            tituloLabel.Style = (Style)Xamarin.Forms.Application.Current.Resources["labelStyle"];
+            stack.Children.Add(tituloLabel);
             
             // The order of the children sets the order shown: date, then separator, then title.
             boxEvento.Children.Add(stackDataEvento);

@@ -25,11 +25,11 @@ namespace JaldeRia.Elements
             // Without menuImage the buttons keep the images set in XAML.
             if (menuImage != null)
             {
-                btnPedagogico.Image = (FileImageSource)menuImage.PedagogicoImage;
-                btnFinanceiro.Image = (FileImageSource)menuImage.FinanceiroImage;
-                btnHome.Image = (FileImageSource)menuImage.HomeImage;
-                btnMensagem.Image = (FileImageSource)menuImage.MensagensImage;
-                btnTransito.Image = (FileImageSource)menuImage.TransitoImage;
+                btnPedagogico.Image = menuImage.PedagogicoImage;
+                btnFinanceiro.Image = menuImage.FinanceiroImage;
+                btnHome.Image = menuImage.HomeImage;
+                btnMensagem.Image = menuImage.MensagensImage;
+                btnTransito.Image = menuImage.TransitoImage;
             }
 
             // Both CarregaEstilo and BuscarNotificacoes are async void and are not awaited, so the
@@ -37,11 +37,11 @@ namespace JaldeRia.Elements
             BuscarNotificacoes();
 
 
-            var tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.NumberOfTapsRequired = 1;
+            var tapHome = new TapGestureRecognizer();
+            tapHome.NumberOfTapsRequired = 1;
             // The same recognizer instance is attached to both the active and the plain home view,
             // so a tap on either has the same effect.
-            tapGestureRecognizer.Tapped += async (sender, e) =>
+            tapHome.Tapped += async (sender, e) =>
             {
                 // MenuInferiorAtivo is set before MainPage is replaced, so the new MasterPage can
                 // read it while it is being built.
@@ -51,8 +51,8 @@ namespace JaldeRia.Elements
                 Application.Current.MainPage = new JaldeRia.Views.Menu.MasterPage("Dashboard");
             };
 
-            stkHomeAtivo.GestureRecognizers.Add(tapGestureRecognizer);
-            gridHome.GestureRecognizers.Add(tapGestureRecognizer);
+            stkHomeAtivo.GestureRecognizers.Add(tapHome);
+            gridHome.GestureRecognizers.Add(tapHome);
 
             var tapFinanceiro = new TapGestureRecognizer();
             tapFinanceiro.NumberOfTapsRequired = 1;
@@ -179,7 +179,6 @@ namespace JaldeRia.Elements
                 {
                     gridPrincipal.Style = (Style)Application.Current.Resources["menuStackStyle"];
                     BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundAppStyle"].ToString());
-                    Style Icon = (Style)Application.Current.Resources["labelTituloStyle"];
                     // This overwrites the background set two lines above, so
                     // backgroundMenuInferiorStyle is the colour that ends up applied.
                     BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());
@@ -341,7 +340,7 @@ namespace JaldeRia.Elements
         public int MenuAtivo { get; set; }
 
         /// <summary>
-        /// The image names are cast to FileImageSource in the MenuInferior constructor, so they
+        /// The image names become the buttons' images in the MenuInferior constructor, so they
         /// must be names the platform can resolve as image files.
         /// </summary>
         public MenuInferiorItem(string pedagogico, string financeiro, string home, string mensagens, string transito, int menu)
