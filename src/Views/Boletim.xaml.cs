@@ -54,8 +54,7 @@ namespace JaldeRia.Views {
             }
             
             carTrimestre.ItemSelected += (sender, e) => {
-                var item = ((CarouselView)sender).Item;
-                JaldeRia.Models.FaseModel fase = item as JaldeRia.Models.FaseModel;
+                var fase = ((CarouselView)sender).Item as FaseModel;
                 // The result is reset and polling is started before the new term is requested, so
                 // the grid only redraws with data for the newly selected term.
                 App.Locator.Boletim.Boletim = null;
@@ -199,13 +198,13 @@ namespace JaldeRia.Views {
                 // Values start at column 1 to skip the subject-name column. They line up with the
                 // component headers only by their order in item.valores, so a shorter list leaves
                 // the trailing cells empty.
-                var cont = 1;
-                foreach (var item2 in item.valores)
+                var coluna = 1;
+                foreach (var nota in item.valores)
                 {
                     var stkSpaceValor = new StackLayout { VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.Start };
                     var lblValor = new Label
                     {
-                        Text = item2.valor,
+                        Text = nota.valor,
                         BackgroundColor = Color.Transparent,
                         FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                         HeightRequest = 40,
@@ -213,8 +212,8 @@ namespace JaldeRia.Views {
                         Style = (Style)Application.Current.Resources["labelStyle"]
                     };
                     stkSpaceValor.Children.Add(lblValor);
-                    gridBoletim.Children.Add(stkSpaceValor, cont, gridBoletim.RowDefinitions.Count - 1);
-                    cont++;
+                    gridBoletim.Children.Add(stkSpaceValor, coluna, gridBoletim.RowDefinitions.Count - 1);
+                    coluna++;
                 }
                 
             }

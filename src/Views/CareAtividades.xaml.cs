@@ -18,9 +18,8 @@ namespace JaldeRia.Views
         {
             InitializeComponent();
 
-            string plataforma = Device.RuntimePlatform;
             int iOSPadding = 0;
-            switch (plataforma)
+            switch (Device.RuntimePlatform)
             {
                 case "iOS": iOSPadding = 15; break;
                 default: iOSPadding = 0; break;
@@ -85,8 +84,7 @@ namespace JaldeRia.Views
             btnCabecalho.Image = "voltar" + Login.UsuarioLocal.estiloCSSEscola + ".png";
             stkPrincipal.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundAppStyle"].ToString());
 
-            string plataforma = Device.RuntimePlatform;
-            switch (plataforma)
+            switch (Device.RuntimePlatform)
             {
                 case "Android":
                     stkCabecalho.HeightRequest = 60;

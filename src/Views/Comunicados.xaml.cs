@@ -105,11 +105,10 @@ namespace JaldeRia.Views
 
             calendarDatas.TitleLabelFormat = "MMMM yyyy";
 
-            var _conexao = DependencyService.Get<JaldeRia.Interfaces.IConnection>();
             // ValidarInternet is expected to set LoginStatus.ErroConexao, which is read next. With
             // no connection the theme styles are not applied, so no tab button has the selected
             // style and OnAppearing loads no list.
-            _conexao.ValidarInternet();
+            DependencyService.Get<JaldeRia.Interfaces.IConnection>().ValidarInternet();
 
             if (LoginStatus.ErroConexao == true)
             {

@@ -119,9 +119,9 @@ namespace JaldeRia.Views
             // Rebuilt on each appearance; clearing avoids stacking a second carousel.
             stkCarousel.Children.Clear();
 
-            var lista_aluno = new DataTemplate(() =>
+            var carouselTemplate = new DataTemplate(() =>
             {
-                var stkPrincipal = new StackLayout
+                var stkItem = new StackLayout
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
@@ -135,7 +135,7 @@ namespace JaldeRia.Views
                 };
 
                 var stkImg = new StackLayout();
-                var Image = new ImageCircle
+                var imgFoto = new ImageCircle
                 {
                     WidthRequest = 60,
                     HeightRequest = 60,
@@ -143,8 +143,8 @@ namespace JaldeRia.Views
                     BorderThickness = 1,
                     BorderColor = Color.Gray,
                 };
-                Image.SetBinding(Xamarin.Forms.Image.SourceProperty, "foto");
-                stkImg.Children.Add(Image);
+                imgFoto.SetBinding(Image.SourceProperty, "foto");
+                stkImg.Children.Add(imgFoto);
 
                 var stkLabel = new StackLayout
                 {
@@ -173,15 +173,15 @@ namespace JaldeRia.Views
                 stkFoto.Children.Add(stkImg);
                 stkFoto.Children.Add(stkLabel);
 
-                stkPrincipal.Children.Add(stkFoto);
+                stkItem.Children.Add(stkFoto);
 
-                return stkPrincipal;
+                return stkItem;
             });
 
-            var Carousel = new CarouselViewControl
+            var carousel = new CarouselViewControl
             {
                 ItemsSource = App.Locator.Dashboard.CarouselViews,
-                ItemTemplate = lista_aluno,
+                ItemTemplate = carouselTemplate,
                 ShowArrows = true,
                 ArrowsTransparency = 0.8F,
                 ArrowsBackgroundColor = Color.Transparent,
@@ -199,11 +199,11 @@ namespace JaldeRia.Views
                 for (int i = 0; i <= App.Locator.Dashboard.CarouselViews.Count - 1; i++)
                 {
                     if (App.Locator.Dashboard.CarouselViews[i].codigo == Dashboard.AlunoSelecionado.codigo)
-                        Carousel.Position = i;
+                        carousel.Position = i;
                 }
             }
 
-            Carousel.PositionSelected += (senderCarousel, eCarousel) =>
+            carousel.PositionSelected += (senderCarousel, eCarousel) =>
             {
                 var newValue = eCarousel.NewValue;
 
@@ -227,7 +227,7 @@ namespace JaldeRia.Views
                     BuscarDestaques();
                 }
             };
-            stkCarousel.Children.Add(Carousel);
+            stkCarousel.Children.Add(carousel);
 
             BuscarDestaques();
         }
@@ -262,12 +262,12 @@ namespace JaldeRia.Views
 
         void LstDestaques_ItemTapped(object senderlst, ItemTappedEventArgs args)
         {
-            var destaques = args.Item as DestaquesModel;
-            // Navigates only while an item is selected; destaques is null if the tapped item is
+            var destaque = args.Item as DestaquesModel;
+            // Navigates only while an item is selected; destaque is null if the tapped item is
             // not a DestaquesModel.
             if (lstDestaques.SelectedItem != null)
             {
-                Navigation.PushModalAsync(new ComunicadosDetalhes(destaques.url, "Destaques"), false);
+                Navigation.PushModalAsync(new ComunicadosDetalhes(destaque.url, "Destaques"), false);
             }
         }
     }

@@ -20,9 +20,9 @@ namespace JaldeRia.Views
         /// button visibility and the click behaviour read it.
         /// </summary>
         public static bool ESC_Ativo = false;
-        bool _aluno;
+        bool _modal;
 
-        public EstouChegando(bool aluno)
+        public EstouChegando(bool modal)
         {
             lstEstouChegando = new ListView()
             {
@@ -34,7 +34,7 @@ namespace JaldeRia.Views
                 BackgroundColor = Color.Transparent,
             };
 
-            if(!aluno)
+            if(!modal)
                 MenuInferior.menuImage = new MenuInferiorItem($"pedagogico{Login.UsuarioLocal.estiloCSSEscola}",
                                                               $"financeiro{Login.UsuarioLocal.estiloCSSEscola}",
                                                               $"home{Login.UsuarioLocal.estiloCSSEscola}",
@@ -45,7 +45,7 @@ namespace JaldeRia.Views
 
             NavigationPage.SetHasNavigationBar(this, false);
 
-            _aluno = aluno;
+            _modal = modal;
 
             int top;
             switch (Device.RuntimePlatform)
@@ -111,9 +111,9 @@ namespace JaldeRia.Views
 
         void Voltar_Clicked(object sender, EventArgs e)
         {
-            // When the page was opened for a student it is modal and is popped. Otherwise the back
-            // button opens the side menu.
-            if(_aluno)
+            // When the page was opened as a modal it is popped. Otherwise the back button opens
+            // the side menu.
+            if(_modal)
             {
                 Navigation.PopModalAsync(false);
             }
@@ -151,7 +151,7 @@ namespace JaldeRia.Views
 
             // Only the header icon differs between the two modes. Both branches load the same
             // child list.
-            if(_aluno)
+            if(_modal)
             {
                 btnCabecalho.Image = $"voltar{Login.UsuarioLocal.estiloCSSEscola}.png";
                 CarregarAlunos();

@@ -408,14 +408,14 @@ namespace JaldeRia.Views
 
             carousel.ItemSelected += (object sender, SelectedItemChangedEventArgs e) =>
             {
-                AlunoModel a = e.SelectedItem as AlunoModel;
+                AlunoModel aluno = e.SelectedItem as AlunoModel;
 
                 // The reload runs only when the name changes. This relies on AlunoSelecionado
                 // already being set, which OnAppearing or the back navigation ensures.
-                if (Dashboard.AlunoSelecionado.nome != a.nome)
+                if (Dashboard.AlunoSelecionado.nome != aluno.nome)
                 {
                     UserDialogs.Instance.ShowLoading("");
-                    Dashboard.AlunoSelecionado = a;
+                    Dashboard.AlunoSelecionado = aluno;
                     // Clearing the notices and raising AlunoChanged tells the other pages to
                     // reload for the new student.
                     App.Locator.Dashboard.ListaComunicados = null;

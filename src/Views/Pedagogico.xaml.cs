@@ -65,8 +65,7 @@ namespace JaldeRia.Views
                 Dashboard.VoltarClicked = false;
             }
 
-            var connection = DependencyService.Get<IConnection>();
-            connection.ValidarInternet();
+            DependencyService.Get<IConnection>().ValidarInternet();
 
 
             // Stops before clearing the data or starting a load, so without internet the page
@@ -189,7 +188,7 @@ namespace JaldeRia.Views
                 return Stk;
             });
 
-            var stkNotification = new CarouselView
+            var carousel = new CarouselView
             {
 
                ItemsSource = App.Locator.Dashboard.CarouselViews,
@@ -202,19 +201,19 @@ namespace JaldeRia.Views
 
 
 
-            stkNotification.ItemSelected += (sender, e) =>
+            carousel.ItemSelected += (sender, e) =>
             {
 
-                var b = e.SelectedItem as AlunoModel;
+                var aluno = e.SelectedItem as AlunoModel;
 
                 // Children are compared by nome, so two entries with the same name count as the
                 // same child and the list is not reloaded.
-                if (Dashboard.AlunoSelecionado.nome != b.nome)
+                if (Dashboard.AlunoSelecionado.nome != aluno.nome)
                 {
                     // The loading dialog opened here is hidden in BuscarAcessoPed once the new
                     // data is in place.
                     UserDialogs.Instance.ShowLoading("");
-                    Dashboard.AlunoSelecionado = b;
+                    Dashboard.AlunoSelecionado = aluno;
 
                     Dashboard.AlunoChanged = true;
 
@@ -229,7 +228,7 @@ namespace JaldeRia.Views
                 }
             };
 
-            stkCarousel.Children.Add(stkNotification);
+            stkCarousel.Children.Add(carousel);
 
             if (Dashboard.AlunoSelecionado != null)
             {
@@ -240,7 +239,7 @@ namespace JaldeRia.Views
                     
                      if (App.Locator.Dashboard.CarouselViews[i].nome == Dashboard.AlunoSelecionado.nome)
                     {
-                        stkNotification.Position = i;
+                        carousel.Position = i;
                     }
                 }
            

@@ -22,7 +22,7 @@ namespace JaldeRia.Views
                 stkPrincipal.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundAppStyle"].ToString());
                 btnConfirmar.Style = (Style)Application.Current.Resources["btnConfirmarLoginStyle"];
                 btnLogin.Style = (Style)Application.Current.Resources["btnSenhaLoginStyle"];
-                txtPerfil.Style = (Style)Application.Current.Resources["entryStyle"];
+                txtUsuario.Style = (Style)Application.Current.Resources["entryStyle"];
             }
         }
 

@@ -107,7 +107,7 @@ namespace JaldeRia.Tests
             {
                 var resources = Application.Current.Resources;
                 Assert.Same(resources["btnConfirmarLoginStyle"], page.FindByName<Button>("btnConfirmar").Style);
-                Assert.Same(resources["entryStyle"], page.FindByName<Entry>("txtPerfil").Style);
+                Assert.Same(resources["entryStyle"], page.FindByName<Entry>("txtUsuario").Style);
                 Assert.Equal(45, page.FindByName<Button>("btnLogin").HeightRequest);
                 Assert.Equal(Color.FromHex(resources["backgroundAppStyle"].ToString()), page.FindByName<StackLayout>("stkPrincipal").BackgroundColor);
                 Assert.Equal(new Uri(Login.UsuarioLocal.logotipoEscola), ((UriImageSource)page.FindByName<Image>("imgLogoEscola").Source).Uri);
