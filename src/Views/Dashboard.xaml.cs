@@ -247,8 +247,8 @@ namespace JaldeRia.Views
                         calendarDatas.TitleLabelTextColor = Color.FromHex(Application.Current.Resources["calendariodescricaoStyle"].ToString());
                         calendarDatas.DatesTextColor = Color.FromHex(Application.Current.Resources["calendariodescricaoStyle"].ToString());
 
-                        boxMenuInferior0.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
-                        boxMenuInferior0.Opacity = 0.33;
+                        boxMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
+                        boxMenuInferior.Opacity = 0.33;
 
                         //Background menu inferior
                         stkMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());
@@ -347,7 +347,7 @@ namespace JaldeRia.Views
         {
             stkCarousel.Children.Clear();
 
-            var carousel_list_template = new DataTemplate(() => //CriaItens 
+            var carouselTemplate = new DataTemplate(() => //CriaItens 
             {
                 var mainViewCarousel = new StackLayout
                 {
@@ -410,7 +410,7 @@ namespace JaldeRia.Views
 
             var carousel = new CarouselView();
             carousel.ItemsSource = App.Locator.Dashboard.CarouselViews;
-            carousel.ItemTemplate = carousel_list_template;
+            carousel.ItemTemplate = carouselTemplate;
             carousel.HorizontalOptions = LayoutOptions.FillAndExpand;
             carousel.VerticalOptions = LayoutOptions.FillAndExpand;
 

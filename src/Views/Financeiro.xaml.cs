@@ -228,9 +228,9 @@ namespace JaldeRia.Views
                 stkCabecalho.Style = (Style)Application.Current.Resources["menuStackStyle"];
                 lblCabecalho.Style = (Style)Application.Current.Resources["labelTituloStyle"];
 
-                boxMenuInferior0.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
+                boxMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
                 // The divider line above the bottom menu is drawn at one third opacity.
-                boxMenuInferior0.Opacity = 0.33;
+                boxMenuInferior.Opacity = 0.33;
                 stkMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());
 
                 // This resets the filter buttons to "Em aberto", matching the list that

@@ -102,8 +102,8 @@ namespace JaldeRia.Views
             {
                 stkCabecalho.Style = (Style)Application.Current.Resources["menuStackStyle"];
                 lblCabecalho.Style = (Style)Application.Current.Resources["labelTituloStyle"];
-                boxMenuInferior0.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
-                boxMenuInferior0.Opacity = 0.33;
+                boxMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
+                boxMenuInferior.Opacity = 0.33;
                 stkMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());
 
                 switch (Device.RuntimePlatform)

@@ -118,8 +118,8 @@ namespace JaldeRia.Views.Chat
             stkCabecalho.Style = (Style)Application.Current.Resources["menuStackStyle"];
             lblCabecalho.Style = (Style)Application.Current.Resources["labelTituloStyle"];
 
-            boxMenuInferior0.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
-            boxMenuInferior0.Opacity = 0.33;
+            boxMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
+            boxMenuInferior.Opacity = 0.33;
 
             stkMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());
 
@@ -160,7 +160,7 @@ namespace JaldeRia.Views.Chat
             // Cleared first so that repeated calls leave only one strip on the page.
             stkCarousel.Children.Clear();
 
-            var carouselData = new DataTemplate(() =>
+            var carouselTemplate = new DataTemplate(() =>
             {
                 var mainLayout = new StackLayout
                 {
@@ -176,9 +176,9 @@ namespace JaldeRia.Views.Chat
                 };
 
 
-                var img = new StackLayout();
+                var stkImagem = new StackLayout();
 
-                var image = new ImageCircle
+                var imgAluno = new ImageCircle
                 {
                     WidthRequest = 60,
                     HeightRequest = 60,
@@ -186,8 +186,8 @@ namespace JaldeRia.Views.Chat
                     BorderThickness = 1,
                     BorderColor = Color.Gray
                 };
-                image.SetBinding(Image.SourceProperty, "foto");
-                img.Children.Add(image);
+                imgAluno.SetBinding(Image.SourceProperty, "foto");
+                stkImagem.Children.Add(imgAluno);
 
                 var labelLayout = new StackLayout
                 {
@@ -203,18 +203,18 @@ namespace JaldeRia.Views.Chat
                 };
                 labelCodigo.SetBinding(Label.TextProperty, "codigo");
 
-                var labelBinding = new Label()
+                var labelNome = new Label()
                 {
                     Style = (Style)Application.Current.Resources["labelStyle"],
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                 };
-                labelBinding.SetBinding(Label.TextProperty, "nome");
+                labelNome.SetBinding(Label.TextProperty, "nome");
 
 
                 labelLayout.Children.Add(labelCodigo);
-                labelLayout.Children.Add(labelBinding);
+                labelLayout.Children.Add(labelNome);
 
-                stckForImage.Children.Add(img);
+                stckForImage.Children.Add(stkImagem);
                 stckForImage.Children.Add(labelLayout);
 
 
@@ -226,23 +226,23 @@ namespace JaldeRia.Views.Chat
             var carouselView = new CarouselView
             {
                 ItemsSource = App.Locator.Dashboard.CarouselViews,
-                ItemTemplate = carouselData,
+                ItemTemplate = carouselTemplate,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
 
             carouselView.ItemSelected += (sender, e) =>
             {
-                var ativo = e.SelectedItem as AlunoModel;
+                var aluno = e.SelectedItem as AlunoModel;
 
                 // Students are compared by nome, so choosing a different student with the same
                 // name does not reload the channels.
-                if (Dashboard.AlunoSelecionado.nome != ativo.nome)
+                if (Dashboard.AlunoSelecionado.nome != aluno.nome)
                 {
                     // The loading dialog stays up until BuscarCanalCom finds Canais set and hides
                     // it.
                     UserDialogs.Instance.ShowLoading("");
-                    Dashboard.AlunoSelecionado = ativo;
+                    Dashboard.AlunoSelecionado = aluno;
                     Dashboard.AlunoChanged = true;
                     stkCanalCom.Children.Clear();
 
@@ -285,7 +285,7 @@ namespace JaldeRia.Views.Chat
         public async void BuscarCanalCom()
         {
 
-            var _canal = new List<CanalModel>();
+            var canais = new List<CanalModel>();
 
 
             // Polls once a second until the view model fills Canais. A fetch that never sets it
@@ -323,20 +323,20 @@ namespace JaldeRia.Views.Chat
                         string _nomecanal = canalselecionado.nomeCanal;
                         // The tapped channel is looked up again in canaisLocal by idCanal. Its
                         // first match supplies the type, group flag and send permission.
-                        _canal =
+                        canais =
                         (from c in CanalComunicacao.canaisLocal
                          where c.idCanal == canalselecionado.idCanal
                          select c).ToList();
 
                         // A channel with grupoDestino set opens its message thread directly.
                         // Otherwise the list of its groups opens.
-                        if (_canal[0].grupoDestino == true)
+                        if (canais[0].grupoDestino == true)
                         {
-                            Navigation.PushModalAsync(new Mensagens(0, _canal[0].idCanal.Value, 0, _canal[0].Tipo, _nomecanal, _canal[0].grupoDestino, _canal[0].Enviar, Login.UsuarioLocal.idUsuario), false);
+                            Navigation.PushModalAsync(new Mensagens(0, canais[0].idCanal.Value, 0, canais[0].Tipo, _nomecanal, canais[0].grupoDestino, canais[0].Enviar, Login.UsuarioLocal.idUsuario), false);
                         }
                         else
                         {
-                            Navigation.PushModalAsync(new CanalGrupo(_canal[0].Tipo, _canal[0].idCanal.Value, _canal[0].grupoDestino, _canal[0].Enviar, Login.UsuarioLocal.idUsuario), false);
+                            Navigation.PushModalAsync(new CanalGrupo(canais[0].Tipo, canais[0].idCanal.Value, canais[0].grupoDestino, canais[0].Enviar, Login.UsuarioLocal.idUsuario), false);
                         }
 
                         lstCanais.SelectedItem = null;

@@ -82,10 +82,9 @@ namespace JaldeRia.Views.Chat
             stkCabecalho.Padding = new Thickness(0, _pdTop, 0, 0);
 
             //  Registrar o Conexao para teste de internet.
-            IConnection _notification = DependencyService.Get<IConnection>();
             // The result is read through LoginStatus.ErroConexao on the next step, not from a
             // return value.
-            _notification.ValidarInternet();
+            DependencyService.Get<IConnection>().ValidarInternet();
 
             // The styling and group loading run only when the connection check reported no error.
             // Otherwise the page shows just the alert.
@@ -128,9 +127,9 @@ namespace JaldeRia.Views.Chat
                 #region Carregar estilo do arquivo CSS
                 stkCabecalho.Style = (Style)Application.Current.Resources["menuStackStyle"];
                 lblCabecalho.Style = (Style)Application.Current.Resources["labelTituloStyle"];
-                boxMenuInferior0.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
+                boxMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["linhamenuinferiorStyle"].ToString());
                 // The separator line above the bottom menu is drawn at one third opacity.
-                boxMenuInferior0.Opacity = 0.33;
+                boxMenuInferior.Opacity = 0.33;
 
                 //Atribuir estilo do arquivo CSS para o xaml
                 stkMenuInferior.BackgroundColor = Color.FromHex(Application.Current.Resources["backgroundMenuInferiorStyle"].ToString());

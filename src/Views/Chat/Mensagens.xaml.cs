@@ -260,25 +260,23 @@ namespace JaldeRia.Views.Chat
                             // align left.
                             _stkMsg = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End, Padding = new Thickness(50, 0, 5, 5) };
 
-                            Frame _frameMsg = new Frame { BackgroundColor = Color.FromHex(App.Current.Resources["boxcomunicadosStyle"].ToString()), HasShadow = false, VerticalOptions = LayoutOptions.Fill, Padding = new Thickness(5, 5, 5, 5) };
-                            _frameMsgTela = _frameMsg;
+                            _frameMsgTela = new Frame { BackgroundColor = Color.FromHex(App.Current.Resources["boxcomunicadosStyle"].ToString()), HasShadow = false, VerticalOptions = LayoutOptions.Fill, Padding = new Thickness(5, 5, 5, 5) };
                         }
                         else
                         {
                             _stkMsg = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Start, Padding = new Thickness(5, 0, 50, 5) };
 
-                            Frame _frameMsg = new Frame { BackgroundColor = Color.FromHex("E6E6E6"), Opacity = 0.84, HasShadow = false, VerticalOptions = LayoutOptions.Fill, Padding = new Thickness(5, 5, 5, 5) };
-                            _frameMsgTela = _frameMsg;
+                            _frameMsgTela = new Frame { BackgroundColor = Color.FromHex("E6E6E6"), Opacity = 0.84, HasShadow = false, VerticalOptions = LayoutOptions.Fill, Padding = new Thickness(5, 5, 5, 5) };
                         }
 
                         StackLayout _cabecalho = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End };
 
                         // Pads each part to two digits, e.g. 9:05 shows as "09:05" rather than
                         // "9:5". The day header above is not padded.
-                        if (item.dataHora.Day.ToString().Length >= 2) _dia = item.dataHora.Day.ToString(); else { string _tmpDia = "0"; _dia = _tmpDia + item.dataHora.Day.ToString(); }
-                        if (item.dataHora.Month.ToString().Length >= 2) _mes = item.dataHora.Month.ToString(); else { string _tmpMes = "0"; _mes = _tmpMes + item.dataHora.Month.ToString(); }
-                        if (item.dataHora.Hour.ToString().Length >= 2) _hora = item.dataHora.Hour.ToString(); else { string _tmpHora = "0"; _hora = _tmpHora + item.dataHora.Hour.ToString(); }
-                        if (item.dataHora.Minute.ToString().Length >= 2) _min = item.dataHora.Minute.ToString(); else { string _tmpMin = "0"; _min = _tmpMin + item.dataHora.Minute.ToString(); }
+                        if (item.dataHora.Day.ToString().Length >= 2) _dia = item.dataHora.Day.ToString(); else { _dia = "0" + item.dataHora.Day.ToString(); }
+                        if (item.dataHora.Month.ToString().Length >= 2) _mes = item.dataHora.Month.ToString(); else { _mes = "0" + item.dataHora.Month.ToString(); }
+                        if (item.dataHora.Hour.ToString().Length >= 2) _hora = item.dataHora.Hour.ToString(); else { _hora = "0" + item.dataHora.Hour.ToString(); }
+                        if (item.dataHora.Minute.ToString().Length >= 2) _min = item.dataHora.Minute.ToString(); else { _min = "0" + item.dataHora.Minute.ToString(); }
 
                         Label _lblNome = new Label
                         {
@@ -349,16 +347,14 @@ namespace JaldeRia.Views.Chat
 
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                     {
-                        double _testevar = scrolMsg.ContentSize.Height;
-                        await scrolMsg.ScrollToAsync(0, _testevar, false);
+                        await scrolMsg.ScrollToAsync(0, scrolMsg.ContentSize.Height, false);
                     });
                 }
                 else
                 {
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                     {
-                        double _testevar = scrolMsg.ContentSize.Height;
-                        await scrolMsg.ScrollToAsync(0, _testevar, false);
+                        await scrolMsg.ScrollToAsync(0, scrolMsg.ContentSize.Height, false);
                     });
                 }
             }

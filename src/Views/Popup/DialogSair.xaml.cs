@@ -62,8 +62,7 @@ namespace JaldeRia.Views.Popup
         /// </summary>
         public static void Logoff()
         {
-            Database _database = new Database();
-            _database.DropDatabase();
+            new Database().DropDatabase();
 
             App.Locator.Login.Colegio = "IXTAVIK";
             App.Locator.Login.ColegioLogotipo = "ixtavik";
