@@ -30,7 +30,7 @@ namespace JaldeRia.Views {
             switch(Device.RuntimePlatform)
             {
                 // Only iOS gets a top padding of 10 on the header. Every other platform gets 0.
-                case "iOS":
+                case Device.iOS:
                     tamanho = 10;
                     break;
             }
@@ -85,7 +85,7 @@ namespace JaldeRia.Views {
 
             switch(Device.RuntimePlatform)
             {
-                case "Android":
+                case Device.Android:
                     stkMenu.HeightRequest = 30;
                     stkMenu.WidthRequest = 30;
                     stkFiltro.HeightRequest = 60;
@@ -95,7 +95,7 @@ namespace JaldeRia.Views {
                     btnFiltro.HeightRequest = 30;
                     btnFiltro.WidthRequest = 30;
                     break;
-                case "iOS":
+                case Device.iOS:
                     stkMenu.HeightRequest = 20;
                     stkMenu.WidthRequest = 20;
                     stkFiltro.HeightRequest = 20;

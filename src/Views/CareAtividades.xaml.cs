@@ -21,7 +21,7 @@ namespace JaldeRia.Views
             int iOSPadding = 0;
             switch (Device.RuntimePlatform)
             {
-                case "iOS": iOSPadding = 15; break;
+                case Device.iOS: iOSPadding = 15; break;
                 default: iOSPadding = 0; break;
             }
             // On iOS the header is moved down 15 units. Every other platform gets no top padding.
@@ -86,14 +86,14 @@ namespace JaldeRia.Views
 
             switch (Device.RuntimePlatform)
             {
-                case "Android":
+                case Device.Android:
                     stkCabecalho.HeightRequest = 60;
                     stkMenu.HeightRequest = 30;
                     stkMenu.WidthRequest = 30;
                     btnCabecalho.HeightRequest = 30;
                     btnCabecalho.WidthRequest = 30;
                     break;
-                case "iOS":
+                case Device.iOS:
                     stkCabecalho.HeightRequest = 65;
                     stkMenu.HeightRequest = 20;
                     stkMenu.WidthRequest = 20;

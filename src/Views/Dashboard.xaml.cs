@@ -469,7 +469,6 @@ namespace JaldeRia.Views
                 stkCalendarioDatas.IsVisible = false;
                 // Clears the selection before the special dates are raised again.
                 calendarDatas.SelectedDate = null;
-                calendarDatas.SelectedDate = null;                               
                 calendarDatas.RaiseSpecialDatesChanged();
 
                 stkComunicados.Children.Clear();
@@ -740,12 +739,6 @@ namespace JaldeRia.Views
                         {
                             Text = "Boleto(s) vencido(s): " + itemTimeline.boletosVencidos,
                             Style = (Style)Application.Current.Resources["labelStyle"],
-                            FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
-                        };
-
-                        var lblAula = new Label
-                        {
-                            TextColor = Color.Red,
                             FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                         };
 

@@ -46,7 +46,7 @@ namespace JaldeRia.Views
             int pad;
             switch (Device.RuntimePlatform)
             {
-                case "iOS":
+                case Device.iOS:
                     pad = 10;
                     break;
 
@@ -245,14 +245,14 @@ namespace JaldeRia.Views
                 // size.
                 switch (Device.RuntimePlatform)
                 {
-                    case "Android":
+                    case Device.Android:
                         stkMenu.HeightRequest = 30;
                         stkMenu.WidthRequest = 30;
                         btnCabecalho.HeightRequest = 30;
                         btnCabecalho.WidthRequest = 30;
                         break;
 
-                    case "iOS":
+                    case Device.iOS:
                         stkMenu.HeightRequest = 20;
                         stkMenu.WidthRequest = 20;
                         btnCabecalho.HeightRequest = 20;

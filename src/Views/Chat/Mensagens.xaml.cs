@@ -17,7 +17,7 @@ namespace JaldeRia.Views.Chat
     {
         public MensagemInfoModel _mensagemInfo;
 
-        public bool CancelTochInView = true;
+        public bool CancelTouchInView = true;
 
         public Mensagens(int codigoDestino, int idCanal, int idUsuarioDestino, string tipo, string NomeDestino, bool grupoDestino, bool envia, int idUsuario)
         {
